@@ -251,6 +251,7 @@ namespace LordeNix
             this.comboBox_Proxy_AuthType.Name = "comboBox_Proxy_AuthType";
             this.comboBox_Proxy_AuthType.Size = new System.Drawing.Size(475, 21);
             this.comboBox_Proxy_AuthType.TabIndex = 3;
+            this.comboBox_Proxy_AuthType.SelectedIndexChanged += new System.EventHandler(this.comboBox_Proxy_AuthType_SelectedIndexChanged);
             // 
             // label_Proxy_Password
             // 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix
 {

@@ -254,7 +254,7 @@ namespace LordeNix
         /// <param name="IssuerSerial"></param>
         /// <param name="StoreNames"></param>
         /// <returns></returns>
-        public static X509Certificate2 FindCertificate(X509IssuerSerial IssuerSerial, StoreName[] StoreNames)
+        public static X509Certificate2 FindCertificate(X509IssuerSerial IssuerSerial, params StoreName[] StoreNames)
         {
             if (StoreNames == null)
                 throw new ArgumentNullException("FindCertificate(): StoreNames == null");
@@ -282,7 +282,7 @@ namespace LordeNix
 
             return null;
         }
-        public static X509Certificate2 FindCertificate(X509Certificate2 Certificate, StoreName[] StoreNames)
+        public static X509Certificate2 FindCertificate(X509Certificate2 Certificate, params StoreName[] StoreNames)
         {
             if (Certificate == null)
                 throw new ArgumentNullException("FindCertificate(): Certificate == null");
@@ -296,7 +296,7 @@ namespace LordeNix
         /// <param name="Certificates"></param>
         /// <param name="StoreNames"></param>
         /// <returns></returns>
-        public static X509Certificate2 FindCertificate(X509IssuerSerial X509IssuerSerial, X509Certificate2Collection Certificates, StoreName[] StoreNames)
+        public static X509Certificate2 FindCertificate(X509IssuerSerial X509IssuerSerial, X509Certificate2Collection Certificates, params StoreName[] StoreNames)
         {
             X509Certificate2 Certificate = null;
 
@@ -314,7 +314,7 @@ namespace LordeNix
 
             return Certificate;
         }
-        public static X509Certificate2 FindCertificate(X509Certificate2 Certificate, X509Certificate2Collection Certificates, StoreName[] StoreNames)
+        public static X509Certificate2 FindCertificate(X509Certificate2 Certificate, X509Certificate2Collection Certificates, params StoreName[] StoreNames)
         {
             if (Certificate == null)
                 throw new ArgumentNullException("FindCertificate(): Certificate == null");
@@ -1101,6 +1101,7 @@ namespace LordeNix
                     // re-encoded message alone replaces the input.
                     MemoryStreamSource = new MemoryStream(NewOriginalMessage);
                     SourceStream.Seek(0, SeekOrigin.Begin);
+                    SourceStream.ResetHash(Certificates);
                     InputStream = MemoryStreamSource;
                 }
                 else
@@ -1108,7 +1109,7 @@ namespace LordeNix
                     // With embedded content, the content is copied into a temporary file together
                     // with the new header, and that file becomes the input for the reopen.
                     Base64BinaryStream base64Stream = new Base64BinaryStream(new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite),
-                        FileData_AddSign.Base64 ? Base64BinaryStream.ConvertType.ToBase64 : Base64BinaryStream.ConvertType.ToBinary);
+                        Base64BinaryStream.ConvertType.ToBinary);
                     InputStream.Seek(0, SeekOrigin.Begin);
                     AttachSignedData(NewOriginalMessage, InputStream, base64Stream, ProgressNotifier);
                     InputStream = base64Stream;
@@ -1442,7 +1443,7 @@ namespace LordeNix
             if (TimeStamp == null || TimeStamp.EncodedTimeStamp == null) 
                 throw new ArgumentNullException("ShowTimeStampInfo(): TimeStamp == null || TimeStamp.EncodedTimeStamp == null");
             TimeStampToken timeStampToken = new TimeStampToken(new Org.BouncyCastle.Cms.CmsSignedData(TimeStamp.EncodedTimeStamp));
-            TimeStampInfo frm = new TimeStampInfo(timeStampToken, Caption, true);
+            TimeStampInfo frm = new TimeStampInfo(TimeStamp);
             frm.ShowDialog(Owner);
             
             Settings.Trace(string.Format("[{0}] < [{1}] - ", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), MethodInfo.GetCurrentMethod().ToString()));

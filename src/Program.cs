@@ -28,7 +28,7 @@ namespace LordeNix {
         static void Main(string[] Args) {
             #region Проверка обновлений
             CMS.TraceMethod = Settings.Trace;
-            Wizard.Trace.TraceMethod = Settings.Trace;
+            SPS.UI.WinForms.Wizard.Trace.TraceMethod = Settings.Trace;
 
             Settings Instance = Settings.Load();
 

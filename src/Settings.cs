@@ -10,6 +10,7 @@ using System.Resources;
 using SPS.Crypto;
 using SPS.UI;
 using Microsoft.Win32;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix
 {

@@ -12,7 +12,7 @@ namespace LordeNix
     public class SoftwareUpdateService
     {
         private static string productID = Properties.Resources.ProductID_FE_DO;
-        private static string updateURL = "http://update.example:80/SPS.Update.Services/UpdateService/";
+        private static string updateURL = Environment.GetEnvironmentVariable("LORDENIX_UPDATE_URL") ?? "http://update.example:80/SPS.Update.Services/UpdateService/";
 
         private class UpdateInfoEventArgs
         {

@@ -9,6 +9,7 @@ using SPSUI = SPS.UI;
 using LordeNix;
 using LordeNix.Update;
 using SPS.Crypto;
+using SPS.UI.License;
 
 namespace LordeNix
 {
@@ -149,7 +150,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_Encrypt>(
                 Properties.Resources.WizardConfig_Encrypt,
                 new WizardContext<FileData_Encrypt>(),
-                Settings.Load().ShowGreetingEncrypt ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingEncrypt ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -172,7 +173,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_Decrypt>(
                 Properties.Resources.WizardConfig_Decrypt,
                 new WizardContext<FileData_Decrypt>(),
-                Settings.Load().ShowGreetingDecrypt ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingDecrypt ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -196,7 +197,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_Sign>(
                 Properties.Resources.WizardConfig_Sign,
                 new WizardContext<FileData_Sign>(),
-                Settings.Load().ShowGreetingSign ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingSign ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -220,7 +221,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_Verify>(
                 Properties.Resources.WizardConfig_Verify,
                 new WizardContext<FileData_Verify>(),
-                Settings.Load().ShowGreetingVerify ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingVerify ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -244,7 +245,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_AddSign>(
                 Properties.Resources.WizardConfig_AddSign,
                 new WizardContext<FileData_AddSign>(),
-                Settings.Load().ShowGreetingAddSign ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingAddSign ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -268,7 +269,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_CoSign>(
                 Properties.Resources.WizardConfig_CoSign,
                 new WizardContext<FileData_CoSign>(),
-                Settings.Load().ShowGreetingCoSign ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingCoSign ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -292,7 +293,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_DeleteSign>(
                 Properties.Resources.WizardConfig_DeleteSign,
                 new WizardContext<FileData_DeleteSign>(),
-                Settings.Load().ShowGreetingDeleteSign ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingDeleteSign ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 
@@ -331,7 +332,7 @@ namespace LordeNix
             wizard = new Wizard<FileData_Verify>(
                 Properties.Resources.WizardConfig_Verify,
                 new WizardContext<FileData_Verify>(),
-                Settings.Load().ShowGreetingVerify ? (uint)0 : (uint)1,
+                Settings.Load().ShowGreetingVerify ? 0 : 1,
                 false,
                 Properties.Resources.fj_logo);
 

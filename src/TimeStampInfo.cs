@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using SPS.Crypto;
-using SPS.Crypto.CMS;
+using static SPS.Crypto.CMS;
 
 namespace LordeNix
 {
@@ -54,7 +54,7 @@ namespace LordeNix
 				// Release the link label's mouse capture before the modal certificate dialog
 				// opens, so the label does not keep mouse input.
 				this.linkLabel_Service_TSACertificate.Capture = false;
-				System.Security.Cryptography.X509Certificates.X509Certificate2UI.DisplayCertificate(TimeStamp.TSACertificate, this.Handle);
+				SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(TimeStamp.TSACertificate, this.Handle);
 			}
 		}
 	}

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Xml;
 using System.Security.Cryptography;
 using LordeNix.Wizard;
-using LordeNix.Wizard.WebReference;
 using SPS.UI.WinForms.Wizard;
 
 namespace LordeNix

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
-using SPS.Crypto.CMS;
+using static SPS.Crypto.CMS;
 
 namespace LordeNix
 {

@@ -96,7 +96,7 @@ namespace LordeNix.MainForm
             this.MaximizeBox = false;
             this.MinimumSize = new System.Drawing.Size(500, 250);
             this.Name = "Form";
-            this.Text = global::LordeNix.MainForm.Settings.Load().ProgramName;
+            this.Text = global::LordeNix.Settings.Load().ProgramName;
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.Form_FormClosing);
             this.ResumeLayout(false);
 

@@ -31,7 +31,7 @@ namespace LordeNix.Update
 			this.panel_LastCheck = new System.Windows.Forms.Panel();
 			this.button_Check = new System.Windows.Forms.Button();
 			this.label_LastCheck = new System.Windows.Forms.Label();
-			this.collapsableGroupBox_Settings = new CollapsableGroupBox();
+			this.collapsableGroupBox_Settings = new SPS.UI.CollapsableGroupBox();
 			this.radioButton_Month = new System.Windows.Forms.RadioButton();
 			this.radioButton_Week = new System.Windows.Forms.RadioButton();
 			this.radioButton_Day = new System.Windows.Forms.RadioButton();
@@ -294,7 +294,7 @@ namespace LordeNix.Update
 		private System.Windows.Forms.Panel panel_LastCheck;
 		private System.Windows.Forms.Button button_Check;
 		private System.Windows.Forms.Label label_LastCheck;
-		private CollapsableGroupBox collapsableGroupBox_Settings;
+		private SPS.UI.CollapsableGroupBox collapsableGroupBox_Settings;
 		private System.Windows.Forms.RadioButton radioButton_Month;
 		private System.Windows.Forms.RadioButton radioButton_Week;
 		private System.Windows.Forms.RadioButton radioButton_Day;

@@ -173,7 +173,7 @@ namespace LordeNix.Wizard
 			// With several rows selected, only the last selected one is shown.
 			DataGridViewRow row = certificatesGrid.SelectedRows[certificatesGrid.SelectedRows.Count - 1];
 			X509Certificate2 cert = this.certificatesGrid.GetCertificate(row);
-			X509Certificate2UI.DisplayCertificate(cert, this.Handle);
+			SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(cert, this.Handle);
 		}
 
 		private void dataGridView_SelectionChanged(object sender, EventArgs e)

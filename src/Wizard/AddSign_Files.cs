@@ -406,7 +406,7 @@ namespace LordeNix.Wizard
                 {
                     // IsValidFileName replaces sourceFile with its normalized form, so the
                     // equality and existence checks use the normalized path.
-                    if (FileRoutines.IsValidFileName(sourceFile, out sourceFile))
+                    if (FileRoutines.IsValidFileName(sourceFile, ref sourceFile))
                     {
                         // The source data file cannot be the signature file itself.
                         if (sourceFile == inputFile)

@@ -3,8 +3,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
 using System.IO;
-using SPS.Crypto.CMS;
+using static SPS.Crypto.CMS;
 using System.Reflection;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix.Wizard
 {

@@ -1,7 +1,6 @@
 using System;
-using DataGridViewsRoutines;
+using static DataGridViewsRoutines;
 using System.Security.Cryptography.Pkcs;
-using CryptoRoutines;
 
 namespace LordeNix.Wizard
 {

@@ -5,6 +5,7 @@ using SPS.UI.WinForms.Wizard;
 
 using LordeNix.Wizard;
 using System.ComponentModel;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix.Wizard
 {
@@ -25,7 +26,7 @@ namespace LordeNix.Wizard
 		protected DataGridViewsRoutines.DataGridViewLinkColumn_ColorFix Column_OutputFile;
 		protected DataGridViewsRoutines.DataGridViewButtonColumn_WithImage Column_OpenFolder;
 		protected System.Windows.Forms.DataGridViewTextBoxColumn Column_ProceedTime;
-		private System.Windows.Forms.DataGridViewTextBoxColumn Column_Result;
+		protected System.Windows.Forms.DataGridViewTextBoxColumn Column_Result;
 
 		protected System.Windows.Forms.GroupBox groupBox_Info;
 		protected System.Windows.Forms.TextBox textBox_Info;
@@ -108,6 +109,7 @@ namespace LordeNix.Wizard
 						row.Cells["Column_Result"].Value = Properties.Resources.Text_Error;
 						break;
 					case ProceedState.Abort:
+					case ProceedState.Wait:
 					case ProceedState.None:    // Это когда пользователь решил присмотреть на результат до завершения обработки
 						row.Cells["Column_Result"].Style.ForeColor = DataGridViewsRoutines.ErrorForeColor;
 						row.Cells["Column_Result"].Style.
@@ -166,6 +168,7 @@ namespace LordeNix.Wizard
 			switch (fileData.Result.State)
 			{
 				case ProceedState.Abort:
+				case ProceedState.Wait:
 				case ProceedState.Error:
 				case ProceedState.None:
 					// Leaves a 5 px gap above the info box.

@@ -5,11 +5,12 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using SPS.Crypto;
-using SPS.Crypto.CMS;
+using static SPS.Crypto.CMS;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix.Wizard
 {
-	public class CoSign_Proceed : SPSWiz3.BasePages.Base_Proceed<FileData_CoSign>
+	public class CoSign_Proceed : Base_Proceed<FileData_CoSign>
 	{
 		#region Implementation
 
@@ -80,6 +81,8 @@ namespace LordeNix.Wizard
 
 				foreach (FileData_CoSign Task in Context.Tasks)
 				{
+					if (Task.Result.State == ProceedState.OK && Task.CheckedSignatures.Count > 0)
+						Task.Result.State = ProceedState.Wait;
 					// Empty files add nothing to the overall total. DoUpdateTaskProgress still
 					// gives them a current length of zero.
 					if (Task.InputFileSize > 0)
@@ -163,7 +166,7 @@ namespace LordeNix.Wizard
 				DateTime StartTime = DateTime.Now;
 
 				// Only tasks not yet processed are handled, so finished tasks are never redone.
-				if (Task.Result.State == ProceedState.None)
+				if (Task.Result.State == ProceedState.Wait)
 				{
 					#region Proceed
 
@@ -383,7 +386,7 @@ namespace LordeNix.Wizard
 		#endregion
 	}
 
-	class CoSign_Results : SPSWiz3.BasePages.Base_Results<FileData_CoSign>
+	class CoSign_Results : Base_Results<FileData_CoSign>
 	{
 		#region Implementation
 

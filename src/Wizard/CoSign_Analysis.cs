@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
-using DataGridViewsRoutines;
-using SPS.Crypto.CMS;
-using CryptoRoutines;
+using static DataGridViewsRoutines;
+using static SPS.Crypto.CMS;
 using System.Drawing;
 
 namespace LordeNix.Wizard
@@ -56,7 +55,7 @@ namespace LordeNix.Wizard
 
       filesGrid.FileAddedEvent += new FilesGrid.FileAddedDelegate(filesGrid_FileAddedEvent);
       // The shared comparer sorts the image column, since images cannot be compared directly.
-      filesGrid.SortCompare += new System.Windows.Forms.DataGridViewSortCompareEventHandler(DataGridViewsRoutines.DataGridViewsRoutines.Column_Detached_SortCompare);
+      filesGrid.SortCompare += new System.Windows.Forms.DataGridViewSortCompareEventHandler(DataGridViewsRoutines.Column_Detached_SortCompare);
 
       groupBox_Certificates.Visible = false;
 
@@ -152,7 +151,7 @@ namespace LordeNix.Wizard
 
             // On success the message handle, issuer serials, certificates and signatures are
             // written straight into the task.
-            CryptoRoutines.CryptoRoutines.OpenSignedMessage(
+            CryptoRoutines.OpenSignedMessage(
                 input,
                 task.Detached ? detachTmpStream : null,
                 null,

@@ -29,7 +29,7 @@ namespace LordeNix.Wizard
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			this.certificatesGrid = new TORDALOR.UI.WinForms.CertificateStore.CertificatesGrid();
+			this.certificatesGrid = new SPS.UI.WinForms.CertificateStore.CertificatesGrid();
 			this.button_AddFromStore = new System.Windows.Forms.Button();
 			this.groupBox_X509IncludeOption = new System.Windows.Forms.GroupBox();
 			this.radioButton_Include_None = new System.Windows.Forms.RadioButton();
@@ -212,7 +212,7 @@ namespace LordeNix.Wizard
 
 		#endregion
 
-		private TORDALOR.UI.WinForms.CertificateStore.CertificatesGrid certificatesGrid;
+		private SPS.UI.WinForms.CertificateStore.CertificatesGrid certificatesGrid;
 		protected System.Windows.Forms.Button button_AddFromStore;
 		private System.Windows.Forms.GroupBox groupBox_X509IncludeOption;
 		private System.Windows.Forms.RadioButton radioButton_Include_None;

@@ -3,11 +3,11 @@ using System.ComponentModel;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 
-using TORDALOR.UI.WinForms.CertificateStore;
+using SPS.UI.WinForms.CertificateStore;
 
 using LordeNix.Properties;
 
-using TORDALOR.Crypto;
+using SPS.Crypto;
 
 
 namespace LordeNix.Wizard
@@ -66,10 +66,10 @@ namespace LordeNix.Wizard
 			} // if
 
 			// Store certificates
-			this.FileData_CoSign.CoSignCertificates = this.certificatesGrid.Certificates;
+			FileData_CoSign.CoSignCertificates = this.certificatesGrid.Certificates;
 
 			// Store X509 include option
-			this.FileData_CoSign.X509IncludeOption = this.X509IncludeOption;
+			FileData_CoSign.X509IncludeOption = this.X509IncludeOption;
 
 			return true;
 		} // public override bool CanGoNextPage ()
@@ -82,10 +82,10 @@ namespace LordeNix.Wizard
 		public override bool CanGoPreviousPage()
 		{
 			// Store certificates
-			this.FileData_CoSign.CoSignCertificates = this.certificatesGrid.Certificates;
+			FileData_CoSign.CoSignCertificates = this.certificatesGrid.Certificates;
 
 			// Store X509 include option
-			this.FileData_CoSign.X509IncludeOption = this.X509IncludeOption;
+			FileData_CoSign.X509IncludeOption = this.X509IncludeOption;
 
 			// Going back is never blocked. The current list and option are stored even when the
 			// list is empty, so they are restored by LoadTasks on return.
@@ -144,10 +144,10 @@ namespace LordeNix.Wizard
 		private void LoadTasks()
 		{
 			// Load certificates
-			this.certificatesGrid.Certificates = this.FileData_CoSign.CoSignCertificates;
+			this.certificatesGrid.Certificates = FileData_CoSign.CoSignCertificates;
 
 			// Load X509 include option
-			this.X509IncludeOption = this.FileData_CoSign.X509IncludeOption;
+			this.X509IncludeOption = FileData_CoSign.X509IncludeOption;
 
 			// Enable/Disable buttons on TOP of dialog box
 			this.EnableButtons();
@@ -155,7 +155,7 @@ namespace LordeNix.Wizard
 
 		private void button_AddFromStore_Click(object sender, EventArgs e)
 		{
-			CertificateStore certificateStore = new CertificateStore(CertificateStore.StoreType.Store, true, true, null, this.certificatesGrid.Certificates);
+			CertificateStore certificateStore = new CertificateStore(CertificateStore.StoreType.My, true, true, null, this.certificatesGrid.Certificates);
 
 			// On Cancel the grid, its selection and the buttons stay unchanged.
 			if (certificateStore.ShowDialog() == DialogResult.OK)
@@ -216,7 +216,7 @@ namespace LordeNix.Wizard
 			// With several rows selected, only the last entry of SelectedRows is shown.
 			X509Certificate2 certificate = this.certificatesGrid.GetCertificate(this.certificatesGrid.SelectedRows[this.certificatesGrid.SelectedRows.Count - 1]);
 
-			X509Certificate2UI.DisplayCertificate(certificate, this.Handle);
+			SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(certificate, this.Handle);
 		} // private void button_Properties_Click(object sender, EventArgs e)
 
 		private void dataGridView_SelectionChanged(object sender, EventArgs e)

@@ -7,7 +7,7 @@ using System.IO;
 using System.Security.Cryptography.Xml;
 using System.Windows.Forms;
 using System.Security.Cryptography.X509Certificates;
-using DataGridViewsRoutines;
+using static DataGridViewsRoutines;
 using System.Windows.Forms.VisualStyles;
 using Signature = SPS.Crypto.CMS.Signature;
 using TimeStamp = SPS.Crypto.CMS.TimeStamp;
@@ -787,7 +787,7 @@ namespace LordeNix.Wizard
                             control.Capture = false;
 
                             if (timestamp == null)
-                                X509Certificate2UI.DisplayCertificate(sigStatus.Certificate, this.Handle);
+                                SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(sigStatus.Certificate, this.Handle);
                             else
                                 CryptoRoutines.ShowTimeStampInfo(this, null, timestamp);
                         }
@@ -816,7 +816,7 @@ namespace LordeNix.Wizard
 
                         // The address-book picker is filtered to this signature's issuer and
                         // serial.
-                        SPS.UI.WinForms.CertificateStore.CertificateStore formCertificateStore = new SPS.UI.WinForms.CertificateStore.CertificateStore(SPS.UI.WinForms.CertificateStore.CertificateStore.StoreType.Addressbook, false, true, lstIssuerSerial, foundSigCerts);
+                        SPS.UI.WinForms.CertificateStore.CertificateStore formCertificateStore = new SPS.UI.WinForms.CertificateStore.CertificateStore(SPS.UI.WinForms.CertificateStore.CertificateStore.StoreType.AddressBook, false, true, lstIssuerSerial, foundSigCerts);
                         // Only a single selected certificate is accepted; cancelling or choosing
                         // none leaves the row as it was.
                         if (formCertificateStore.ShowDialog() == DialogResult.OK && formCertificateStore.SelectedCertificates.Count == 1)

@@ -8,8 +8,8 @@ using System.Windows.Forms;
 
 using SPS.UI;
 using SPS.Crypto;
-using SPS.Crypto.CMS;
-using SecurityLibrary;
+using static SPS.Crypto.CMS;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix.Wizard
 {
@@ -95,6 +95,8 @@ namespace LordeNix.Wizard
 
 				foreach (FileData_DeleteSign Current in Context.Tasks)
 				{
+					if (Current.Result.State == ProceedState.OK && Current.CheckedSignatures.Count > 0)
+						Current.Result.State = ProceedState.Wait;
 					// Total progress length: an embedded signature is counted as twice its size
 					// and a detached one as its size, matching the per-task weight in
 					// DoUpdateTaskProgress. Example: embedded 1000 bytes plus detached 500 bytes
@@ -218,7 +220,7 @@ namespace LordeNix.Wizard
 						// When input and output are the same path, results go to a temp file first
 						// so the input stays readable during processing; it replaces the input
 						// only after success.
-						OutputStream = new Base64BinaryStream(new FileStream(OutputPath, FileMode.Create, FileAccess.Write), FileData_DeleteSign.Base64 ? Base64BinaryStream.ConvertType.ToBase64 : Base64BinaryStream.ConvertType.None);
+						OutputStream = new Base64BinaryStream(new FileStream(OutputPath, FileMode.Create, FileAccess.Write), FileData_DeleteSign.Base64 ? Base64BinaryStream.ConvertType.ToBase64 : Base64BinaryStream.ConvertType.ToBinary);
 					}
 					catch (Exception ex)
 					{

@@ -6,8 +6,7 @@ using System.IO;
 using System.Drawing;
 using System.Globalization;
 using LordeNix.Properties;
-using DataGridViewsRoutines;
-using FilesGrid = DataGridViewsRoutines.FilesGrid;
+using static DataGridViewsRoutines;
 
 namespace LordeNix.Wizard
 {
@@ -97,16 +96,16 @@ namespace LordeNix.Wizard
             chooseFiles.filesGrid.ConfirmOverwriteOutputFile = false;
             chooseFiles.filesGrid.InputFileEqualOutputFileError = false;
             chooseFiles.filesGrid.GetOutputFile =
-                new DataGridViewsRoutines.FilesGrid.GetOutputFileDelegate
+                new FilesGrid.GetOutputFileDelegate
                     (GetOutputFile);
             chooseFiles.filesGrid.SetupOutputFileDialog =
-                new DataGridViewsRoutines.FilesGrid.SetupOutputFileDialogDelegate
+                new FilesGrid.SetupOutputFileDialogDelegate
                     (SetupOutputFileDialog);
 
             chooseFiles.SetupInputFileDialog =
                 new ChooseFiles.SetupInputFileDialogDelegate(SetupInputFileDialog);
             chooseFiles.filesGrid.FileAddedEvent +=
-                new DataGridViewsRoutines.FilesGrid.FileAddedDelegate(filesGrid_FileAddedEvent);
+                new FilesGrid.FileAddedDelegate(filesGrid_FileAddedEvent);
 
             chooseFiles.filesGrid.SortCompare +=
                 new DataGridViewSortCompareEventHandler(DataGridViewsRoutines.Column_Detached_SortCompare);
@@ -120,12 +119,12 @@ namespace LordeNix.Wizard
             chooseFiles.filesGrid.CellContentClick +=
                 new DataGridViewCellEventHandler(filesGrid_CellContentClick);
             chooseFiles.filesGrid.OutputFileChangedEvent +=
-                new DataGridViewsRoutines.FilesGrid.OutputFileChangedDelegate(filesGrid_SourceFileChangedEvent);
+                new FilesGrid.OutputFileChangedDelegate(filesGrid_SourceFileChangedEvent);
             chooseFiles.filesGrid.CellEndEdit +=
                 new DataGridViewCellEventHandler(filesGrid_CellEndEdit);
             // Only files that CryptoRoutines.IsSignedFile accepts can be added to the grid.
             chooseFiles.filesGrid.CheckInputFile =
-                new DataGridViewsRoutines.FilesGrid.CheckInputFileDelegate(CryptoRoutines.IsSignedFile);
+                new FilesGrid.CheckInputFileDelegate(CryptoRoutines.IsSignedFile);
             chooseFiles.filesGrid.CellPainting +=
                 new DataGridViewCellPaintingEventHandler(filesGrid_CellPainting);
 
@@ -692,7 +691,7 @@ namespace LordeNix.Wizard
         {
             if (e.ColumnIndex == Column_SourceFile.Index)
             {
-                chooseFiles.filesGrid.DoOutputFileChangedEvent(new DataGridViewsRoutines.FilesGrid.FileEntry(chooseFiles.filesGrid.Rows[e.RowIndex]));
+                chooseFiles.filesGrid.DoOutputFileChangedEvent(new FilesGrid.FileEntry(chooseFiles.filesGrid.Rows[e.RowIndex]));
             }
         }
 

@@ -849,7 +849,7 @@ namespace LordeNix.Wizard
                 ct.Capture = false;
                 if( TimeStamp == null )
                   {
-                  X509Certificate2UI.DisplayCertificate( SignatureStatus.Certificate, Handle );
+                  SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate( SignatureStatus.Certificate, Handle );
                   }
                 else
                   {

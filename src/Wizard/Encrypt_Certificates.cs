@@ -271,7 +271,7 @@ namespace LordeNix.Wizard
             X509Certificate2 certificate =
                 certificatesGrid.GetCertificate( certificatesGrid.SelectedRows[ certificatesGrid.SelectedRows.Count - 1 ]
                     );
-            X509Certificate2UI.DisplayCertificate( certificate, Handle );
+            SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate( certificate, Handle );
         }
 
 

@@ -80,7 +80,7 @@ namespace LordeNix.Wizard
             // The Base64 flag picks the conversion mode of the wrapper; the FileStream uses
             // FileMode.Create, so an existing output file is truncated.
             outputFile = new Base64BinaryStream(new FileStream(task.OutputFile, FileMode.Create, FileAccess.Write),
-                                                FileData_Encrypt.Base64 ? Base64BinaryStream.ConvertType.B64_To_Bin : Base64BinaryStream.ConvertType.Default);
+                                                FileData_Encrypt.Base64 ? Base64BinaryStream.ConvertType.ToBase64 : Base64BinaryStream.ConvertType.ToBinary);
           }
           catch (Exception e)
           {

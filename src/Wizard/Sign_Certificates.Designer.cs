@@ -142,7 +142,7 @@ namespace LordeNix.Wizard
             if (this.certificatesGrid.SelectedRows.Count < 1)
                 return;
             X509Certificate2 certificate = this.certificatesGrid.GetCertificate(this.certificatesGrid.SelectedRows[this.certificatesGrid.SelectedRows.Count - 1]);
-            X509Certificate2UI.DisplayCertificate(certificate, Handle);
+            SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(certificate, Handle);
         }
         #endregion
         #region Private Methods

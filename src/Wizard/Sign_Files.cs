@@ -1,4 +1,3 @@
-using LordeNix.UIControls;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

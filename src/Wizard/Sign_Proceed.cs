@@ -206,7 +206,7 @@ namespace LordeNix.Wizard
 						}
 						
 						// Base64 - кодировка.
-						outStream = new Base64BinaryStream(outStream, FileData_Sign.Base64 ? Base64BinaryStream.ConvertType.FromBinary : Base64BinaryStream.ConvertType.ToBinary);
+						outStream = new Base64BinaryStream(outStream, FileData_Sign.Base64 ? Base64BinaryStream.ConvertType.ToBase64 : Base64BinaryStream.ConvertType.ToBinary);
 					}
 					catch (Exception error)
 					{
@@ -299,8 +299,8 @@ namespace LordeNix.Wizard
 					System.Reflection.MethodBase.GetCurrentMethod().DeclaringType,
 					System.Reflection.MethodBase.GetCurrentMethod(), 
 					task.InputFile,
-					SPS.Utilities.TimeSpanRoutines.ToString((int) task.ProceedTime.TotalSeconds == 0 ? new System.TimeSpan(0, 0, 1) : task.ProceedTime, "HH:mm:ss"),
-					SPS.Utilities.EnumRoutines.GetVariantName(task.Result.State), 
+					SPS.UI.WinForms.BaseRoutines.TimeSpanRoutines.ToString((int) task.ProceedTime.TotalSeconds == 0 ? new System.TimeSpan(0, 0, 1) : task.ProceedTime, "HH:mm:ss"),
+					SPS.UI.WinForms.BaseRoutines.EnumRoutines.GetVariantName(task.Result.State), 
 					task.Result.Message));
 			}
 			

@@ -24,10 +24,10 @@ using System.Security.Cryptography.Xml;
 using System.Security.Cryptography.X509Certificates;
 using System.Reflection;
 using System.Web.Services.Protocols;
-using LordeNix.Wizard.WebReference;
 using SPS.UI.WinForms.Wizard;
-using SPS.Crypto.CMS;
+using static SPS.Crypto.CMS;
 using System.Diagnostics;
+using SPS.UI.WinForms.BaseRoutines;
 
 
 namespace LordeNix.Wizard
@@ -254,7 +254,7 @@ namespace LordeNix.Wizard
         /// Decorates a newly added grid row with the attached or detached icon. The row is matched
         /// to its task by ID.
         /// </summary>
-        private void filesGrid_FileAddedEvent( object Sender, LordeNix.Wizard.FilesGrid.FileEntry FileEntry )
+        private void filesGrid_FileAddedEvent( object Sender, FilesGrid.FileEntry FileEntry )
         {
             FileData_Verify task = null;
             // If no ID matches, the loop leaves task set to the last element. The null check only

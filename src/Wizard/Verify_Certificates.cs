@@ -7,13 +7,14 @@ namespace LordeNix.Wizard
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using DataGridViewsRoutines;
+    using static DataGridViewsRoutines;
     using System.Drawing;
     using System.Reflection;
     using System.Security.Cryptography.X509Certificates;
     using System.Security.Cryptography.Xml;
     using System.Windows.Forms;
     using MouseRoutines;
+    using Signature = SPS.Crypto.CMS.Signature;
 
     /// <summary>
     /// Wizard page that lists each file with its signatures, countersignatures and timestamps as a
@@ -647,7 +648,7 @@ namespace LordeNix.Wizard
                     // the modal dialog is open.
                     control.Capture = false;
                     if (ts == null)
-                        X509Certificate2UI.DisplayCertificate(signatureStatus.Certificate, Handle);
+                        SPS.UI.WinForms.CertificateStore.CertificateDetails.DisplayCertificate(signatureStatus.Certificate, Handle);
                     else
                         CryptoRoutines.ShowTimeStampInfo(this, null, ts);
                 }

@@ -12,6 +12,7 @@ using SPS.Crypto;
 using SPS.UI.WinForms.Wizard;
 using System.IO;
 using SPS.UI.WinForms;
+using SPS.UI.WinForms.BaseRoutines;
 
 namespace LordeNix.Wizard
 {
@@ -21,7 +22,7 @@ namespace LordeNix.Wizard
 	/// Files page of the decrypt wizard. It keeps Context.Tasks in step with the rows of the files
 	/// grid, and each row's ID ties it to its task.
 	/// </summary>
-	public class Decrypt_Files: Base_Files<LordeNix.Wizard.FileData_Decrypt>
+	public class Decrypt_Files: Base_Files<LordeNix.FileData_Decrypt>
 	{
 		public override Boolean CanGoNextPage()
 		{
@@ -281,7 +282,7 @@ namespace LordeNix.Wizard
 	/// Proceed page. It decrypts each task with the task's certificate and shows the certificate's
 	/// CN in an extra column.
 	/// </summary>
-	public class Decrypt_Proceed: LordeNix.Wizard.Base_Proceed<LordeNix.Wizard.FileData_Decrypt>
+	public class Decrypt_Proceed: LordeNix.Wizard.Base_Proceed<LordeNix.FileData_Decrypt>
 	{
 		protected override void LoadTasks()
 		{

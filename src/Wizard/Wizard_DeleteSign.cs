@@ -35,7 +35,7 @@ namespace LordeNix.Wizard
 	/// Analysis page of the signature removal wizard. It opens each signed file and stores its
 	/// message handle, signers, certificates and signature statuses on the task.
 	/// </summary>
-	public class DeleteSign_Analysis: Base_Proceed<LordeNix.Wizard.FileData_DeleteSign>
+	public class DeleteSign_Analysis: Base_Proceed<LordeNix.FileData_DeleteSign>
 	{
 		protected override void LoadTasks()
 		{
