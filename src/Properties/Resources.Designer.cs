@@ -316,5 +316,36 @@ namespace LordeNix.Properties
         internal static string WizardConfig_Sign => ResourceManager.GetString("WizardConfig_Sign", resourceCulture);
         internal static string WizardConfig_Verify => ResourceManager.GetString("WizardConfig_Verify", resourceCulture);
         internal static string WizardConfigIsNull => ResourceManager.GetString("WizardConfigIsNull", resourceCulture);
+        internal static string About_Version => ResourceManager.GetString("About_Version", resourceCulture);
+        internal static string About_LicenseActive => ResourceManager.GetString("About_LicenseActive", resourceCulture);
+        internal static string About_NoLicense => ResourceManager.GetString("About_NoLicense", resourceCulture);
+        internal static string Text_DefaultCertificates => ResourceManager.GetString("Text_DefaultCertificates", resourceCulture);
+        internal static string TSA_View_Add => ResourceManager.GetString("TSA_View_Add", resourceCulture);
+        internal static string TSA_View_Change => ResourceManager.GetString("TSA_View_Change", resourceCulture);
+        internal static string TSA_View_Column_Name => ResourceManager.GetString("TSA_View_Column_Name", resourceCulture);
+        internal static string TSA_View_Column_Uri => ResourceManager.GetString("TSA_View_Column_Uri", resourceCulture);
+        internal static string TSA_View_NameEmpty => ResourceManager.GetString("TSA_View_NameEmpty", resourceCulture);
+        internal static string TSA_View_NameInvalid => ResourceManager.GetString("TSA_View_NameInvalid", resourceCulture);
+        internal static string TSA_View_NameExists => ResourceManager.GetString("TSA_View_NameExists", resourceCulture);
+        internal static string TSA_View_UriInvalid => ResourceManager.GetString("TSA_View_UriInvalid", resourceCulture);
+        internal static string ChooseTSA_Title => ResourceManager.GetString("ChooseTSA_Title", resourceCulture);
+        internal static string GetSignerLocation_Title => ResourceManager.GetString("GetSignerLocation_Title", resourceCulture);
+        internal static string GetSignerLocation_Country => ResourceManager.GetString("GetSignerLocation_Country", resourceCulture);
+        internal static string GetSignerLocation_Locality => ResourceManager.GetString("GetSignerLocation_Locality", resourceCulture);
+        internal static string GetSignerLocation_PostalAddress => ResourceManager.GetString("GetSignerLocation_PostalAddress", resourceCulture);
+        internal static string GetSignerLocation_SaveAsDefault => ResourceManager.GetString("GetSignerLocation_SaveAsDefault", resourceCulture);
+        internal static string EnterPin_Title => ResourceManager.GetString("EnterPin_Title", resourceCulture);
+        internal static string EnterPin_Prompt => ResourceManager.GetString("EnterPin_Prompt", resourceCulture);
+        internal static string EnterPin_WrongPin => ResourceManager.GetString("EnterPin_WrongPin", resourceCulture);
+        internal static string Base_Files_CheckFileOverwrite_InputFilesIdentical => ResourceManager.GetString("Base_Files_CheckFileOverwrite_InputFilesIdentical", resourceCulture);
+        internal static string Base_Files_CheckFileOverwrite_OutputFilesIdentical => ResourceManager.GetString("Base_Files_CheckFileOverwrite_OutputFilesIdentical", resourceCulture);
+        internal static string Base_Files_CheckFileOverwrite_OutputFileIsInputFile => ResourceManager.GetString("Base_Files_CheckFileOverwrite_OutputFileIsInputFile", resourceCulture);
+        internal static string Base_Proceed_groupBox_Files_Text => ResourceManager.GetString("Base_Proceed_groupBox_Files_Text", resourceCulture);
+        internal static string Base_Proceed_groupBox_Certificates_Text => ResourceManager.GetString("Base_Proceed_groupBox_Certificates_Text", resourceCulture);
+        internal static string Base_Proceed_label_AllFiles_Text => ResourceManager.GetString("Base_Proceed_label_AllFiles_Text", resourceCulture);
+        internal static string Base_Proceed_button_Pass_Text => ResourceManager.GetString("Base_Proceed_button_Pass_Text", resourceCulture);
+        internal static string Base_Proceed_button_Abort_Text => ResourceManager.GetString("Base_Proceed_button_Abort_Text", resourceCulture);
+        internal static string Decrypt_Certificates_NoCertificate => ResourceManager.GetString("Decrypt_Certificates_NoCertificate", resourceCulture);
+        internal static string Decrypt_Certificates_RecipientsNotRead => ResourceManager.GetString("Decrypt_Certificates_RecipientsNotRead", resourceCulture);
     }
 }
