@@ -24,6 +24,7 @@ namespace LordeNix
         private Button button_Edit;
         private Button button_Remove;
         private Button button_Settings;
+        private Button button_Connection;
 
         /// <summary>
         /// Caption of the group.
@@ -154,8 +155,8 @@ namespace LordeNix
         }
 
         /// <summary>
-        /// Only the time-stamp request options (certReq, nonce) are edited here: the TSA path
-        /// uses nothing else.
+        /// Settings... edits the time-stamp request options (certReq, nonce); Connection... the
+        /// authentication and proxy, which the CAdES path uses.
         /// </summary>
         private void button_Settings_Click(object sender, EventArgs e)
         {
@@ -163,7 +164,7 @@ namespace LordeNix
             if (Item == null)
                 return;
 
-            ConnectionSettingsUI ConnectionSettingsUI = new ConnectionSettingsUI(false, true, (ConnectionSettings)Item.Tag);
+            ConnectionSettingsUI ConnectionSettingsUI = new ConnectionSettingsUI(false, sender == button_Settings, (ConnectionSettings)Item.Tag);
             if (ConnectionSettingsUI.ShowDialog(this) == DialogResult.OK)
                 Item.Tag = ConnectionSettingsUI.ConnectionSettings;
         }
@@ -181,7 +182,7 @@ namespace LordeNix
 
         private void EnableButtons()
         {
-            button_Edit.Enabled = button_Remove.Enabled = button_Settings.Enabled = SelectedItem != null;
+            button_Edit.Enabled = button_Remove.Enabled = button_Settings.Enabled = button_Connection.Enabled = SelectedItem != null;
         }
 
         private void InitializeComponent()
@@ -198,6 +199,7 @@ namespace LordeNix
             this.button_Edit = new Button();
             this.button_Remove = new Button();
             this.button_Settings = new Button();
+            this.button_Connection = new Button();
             this.groupBox.SuspendLayout();
             this.SuspendLayout();
             // Sizes are set before the children are added, so the anchors keep these distances.
@@ -289,6 +291,14 @@ namespace LordeNix
             this.button_Settings.Text = Properties.Resources.Text_Settings2;
             this.button_Settings.UseVisualStyleBackColor = true;
             this.button_Settings.Click += new EventHandler(this.button_Settings_Click);
+            this.button_Connection.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.button_Connection.Location = new Point(476, 135);
+            this.button_Connection.Name = "button_Connection";
+            this.button_Connection.Size = new Size(90, 23);
+            this.button_Connection.TabIndex = 7;
+            this.button_Connection.Text = Properties.Resources.TSA_View_Connection;
+            this.button_Connection.UseVisualStyleBackColor = true;
+            this.button_Connection.Click += new EventHandler(this.button_Settings_Click);
             this.groupBox.Controls.Add(this.listView);
             this.groupBox.Controls.Add(this.label_Name);
             this.groupBox.Controls.Add(this.textBox_Name);
@@ -298,6 +308,7 @@ namespace LordeNix
             this.groupBox.Controls.Add(this.button_Edit);
             this.groupBox.Controls.Add(this.button_Remove);
             this.groupBox.Controls.Add(this.button_Settings);
+            this.groupBox.Controls.Add(this.button_Connection);
             //
             // TSA_View
             //

@@ -328,6 +328,7 @@ namespace LordeNix.Properties
         internal static string TSA_View_NameInvalid => ResourceManager.GetString("TSA_View_NameInvalid", resourceCulture);
         internal static string TSA_View_NameExists => ResourceManager.GetString("TSA_View_NameExists", resourceCulture);
         internal static string TSA_View_UriInvalid => ResourceManager.GetString("TSA_View_UriInvalid", resourceCulture);
+        internal static string TSA_View_Connection => ResourceManager.GetString("TSA_View_Connection", resourceCulture);
         internal static string ChooseTSA_Title => ResourceManager.GetString("ChooseTSA_Title", resourceCulture);
         internal static string GetSignerLocation_Title => ResourceManager.GetString("GetSignerLocation_Title", resourceCulture);
         internal static string GetSignerLocation_Country => ResourceManager.GetString("GetSignerLocation_Country", resourceCulture);

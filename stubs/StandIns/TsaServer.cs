@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using Org.BouncyCastle.Asn1.Nist;
+using Org.BouncyCastle.Asn1.X509;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Tsp;
@@ -25,6 +26,7 @@ static class TsaServer
         X509Certificate certificate = (X509Certificate)ReadPem("tsa.pem");
         AsymmetricKeyParameter key = (AsymmetricKeyParameter)ReadPem("tsa.key");
         TimeStampTokenGenerator tokenGenerator = new TimeStampTokenGenerator(key, certificate, NistObjectIdentifiers.IdSha256.Id, PolicyOid);
+        tokenGenerator.SetTsa(new GeneralName(certificate.SubjectDN));
         tokenGenerator.SetCertificates(X509StoreFactory.Create("Certificate/Collection", new X509CollectionStoreParameters(new ArrayList { certificate })));
         TimeStampResponseGenerator responseGenerator = new TimeStampResponseGenerator(tokenGenerator, TspAlgorithms.Allowed);
         string authorization = credentials == null ? null : "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));

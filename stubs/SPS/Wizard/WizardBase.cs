@@ -148,15 +148,11 @@ namespace SPS.UI.WinForms.Wizard
             }
         }
 
-        /// <summary>Puts the page in the page area (handle created) in place of the old one and updates the header and step list.</summary>
-        internal void ShowPage(PageInfo info, WizardPageBase<TContext> page, WizardPageBase<TContext> oldPage)
+        /// <summary>Puts the page in the page area (handle created) and updates the header and step list.</summary>
+        internal void ShowPage(PageInfo info, WizardPageBase<TContext> page)
         {
             page.Dock = DockStyle.Fill;
             panel_Page.Controls.Add(page);
-            if (oldPage != null)
-            {
-                panel_Page.Controls.Remove(oldPage);
-            }
             if (!page.IsHandleCreated)
             {
                 page.CreateControl();

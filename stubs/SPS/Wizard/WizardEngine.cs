@@ -127,13 +127,15 @@ namespace SPS.UI.WinForms.Wizard
             m_Wizard.NextButton.Enabled = index < m_PageInfos.Count - 1;
             m_Wizard.FinishButton.Enabled = true;
             m_Wizard.FinishButton.Text = WizardBase<TContext>.FinishButtonText;
-            m_Wizard.ShowPage(info, page, oldPage);
             if (oldPage != null)
             {
                 oldPage.Dispose();
             }
             Trace.Write("page {0} ({1}) activated", index, info.Type);
+            // Activated before it gets a window handle: Mono selects the first row of a grid that has
+            // one as soon as the row is added, before the page has set the row's Tag.
             page.Activate();
+            m_Wizard.ShowPage(info, page);
             if (page.InitialControl != null)
             {
                 page.InitialControl.Select();

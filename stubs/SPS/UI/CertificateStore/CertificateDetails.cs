@@ -11,7 +11,8 @@ namespace SPS.UI.WinForms.CertificateStore
     {
         /// <summary>
         /// Shows the certificate's fields and extensions in a modal read-only window over the
-        /// window with handle hwndParent (IntPtr.Zero for none).
+        /// window with handle hwndParent (IntPtr.Zero for none). SignatureAlgorithm, ToString(true)
+        /// and PublicKey.Key are not read: Mono throws on them for GOST certificates.
         /// </summary>
         public static void DisplayCertificate(X509Certificate2 certificate, IntPtr hwndParent)
         {
@@ -23,7 +24,6 @@ namespace SPS.UI.WinForms.CertificateStore
             text.AppendLine("Valid to: " + certificate.NotAfter);
             text.AppendLine("Thumbprint: " + certificate.Thumbprint);
             text.AppendLine("Key algorithm: " + Describe(certificate.PublicKey.Oid));
-            text.AppendLine("Signature algorithm: " + Describe(certificate.SignatureAlgorithm));
             text.AppendLine("Private key: " + (certificate.HasPrivateKey ? "present" : "absent"));
             foreach (X509Extension extension in certificate.Extensions)
             {

@@ -133,14 +133,18 @@ namespace SPS.UI.WinForms.CertificateStore
         /// </summary>
         public int AddCertificate(X509Certificate2 certificate)
         {
-            int index = dataGridView.Rows.Add(
+            // The Tag is set before the row is added: Mono selects the first row while adding it,
+            // and SelectionChanged handlers read the certificates.
+            DataGridViewRow row = new DataGridViewRow();
+            row.CreateCells(dataGridView,
                 certificate.GetNameInfo(X509NameType.SimpleName, false),
                 certificate.GetNameInfo(X509NameType.SimpleName, true),
                 certificate.NotAfter,
                 certificate.SerialNumber,
                 certificate.Thumbprint);
-            DataGridViewRow row = dataGridView.Rows[index];
             row.Tag = certificate;
+            int index = dataGridView.Rows.Add(row);
+            row = dataGridView.Rows[index];
             row.Cells["Column_Subject"].ToolTipText = certificate.Subject;
             row.Cells["Column_Issuer"].ToolTipText = certificate.Issuer;
             row.Visible = Accepts(certificate);
