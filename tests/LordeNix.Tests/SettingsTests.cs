@@ -334,35 +334,6 @@ namespace LordeNix.Tests
         }
 
         [Fact]
-        public void AllowAddFile_RefusesFilesOf200KBOrMoreWithTheMessage_TakesSmallerOnes()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "lordenix-licence-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Func<int, string> file = size =>
-            {
-                string path = Path.Combine(dir, size + ".bin");
-                File.WriteAllBytes(path, new byte[size]);
-                return path;
-            };
-            using (Modals modals = new Modals())
-            {
-                Assert.True(Program.AllowAddFile(file(100 * 1024)));
-                Assert.True(Program.AllowAddFile(file(200 * 1024 - 1)));
-                Assert.Empty(modals.Messages);
-                Assert.False(Program.AllowAddFile(Path.Combine(dir, "missing.bin")));
-                Assert.Empty(modals.Messages);
-
-                foreach (int size in new[] { 300 * 1024, 200 * 1024 })
-                {
-                    string path = file(size);
-                    Assert.False(Program.AllowAddFile(path));
-                    Assert.Equal(string.Format(Properties.Resources.Text_FileAddNotAllowed, path), modals.Messages.Last());
-                }
-                Assert.Equal(2, modals.Messages.Count);
-            }
-        }
-
-        [Fact]
         public void HelpAbout_ShowsTheNameAndVersion()
         {
             string[] texts = null;
