@@ -49,10 +49,20 @@ openssl x509 -in ca.pem -outform DER -out ca.cer
 openssl ca -batch -config ca.cnf -gencrl -keyfile ca.key -cert ca.pem -out ca.crl.pem
 openssl crl -in ca.crl.pem -outform DER -out ca.crl
 
+# Mono's certificate store loses an RSA key whose private exponent or a CRT value starts with a
+# zero byte (a few keys in a hundred): such a key is made again.
+fullkey()
+{
+    while openssl genrsa -out "$1" 2048 && openssl rsa -in "$1" -traditional -outform DER | openssl asn1parse -inform DER \
+        | sed -nE 's/.* l= *([0-9]+) prim: INTEGER.*/\1/p' | sed -n '4,9p' | awk '(NR == 1 && $1 < 256) || (NR > 1 && $1 < 128) { short = 1 } END { exit !short }'
+    do :; done
+}
+
 # NAME "CN" EXTENSIONS SERIAL
 issue()
 {
-    openssl req -newkey rsa:2048 -nodes -keyout "$1.key" -out "$1.csr" -subj "/O=LordeNix Test/CN=$2"
+    fullkey "$1.key"
+    openssl req -new -key "$1.key" -out "$1.csr" -subj "/O=LordeNix Test/CN=$2"
     openssl x509 -req -in "$1.csr" -CA ca.pem -CAkey ca.key -set_serial "$4" -days 3650 -sha256 -extfile ca.cnf -extensions "$3" -out "$1.pem"
     openssl x509 -in "$1.pem" -outform DER -out "$1.cer"
 }
