@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
@@ -32,16 +31,7 @@ namespace LordeNix.Tests
             get { return Path.Combine(m_Dir, "doc.txt"); }
         }
 
-        static X509Certificate2 User(string Name)
-        {
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadOnly);
-            X509Certificate2 certificate = store.Certificates.Find(X509FindType.FindBySubjectName, Name, false)[0];
-            store.Close();
-            return certificate;
-        }
-
-        static readonly X509Certificate2 One = User("Test User One"), Two = User("Test User Two");
+        static readonly X509Certificate2 One = UiDriver.Certificate("Test User One"), Two = UiDriver.Certificate("Test User Two");
 
         // A file signed by the first user as Sign_Proceed signs it.
         string SignedFile(bool Detached)
@@ -130,16 +120,10 @@ namespace LordeNix.Tests
         // openssl cms -verify of all signers against the test CA; returns its exit code.
         int OpenSslVerify(string Signature)
         {
-            string arguments = string.Format("cms -verify -inform DER -in \"{0}\" -CAfile \"{1}\" -out /dev/null", Signature,
-                Path.Combine(Environment.GetEnvironmentVariable("HOME"), "lordenix-test", "ca.pem"));
+            string arguments = string.Format("cms -verify -inform DER -in \"{0}\" -CAfile \"{1}\" -out /dev/null", Signature, Path.Combine(UiDriver.TestDir, "ca.pem"));
             if (CryptoRoutines.IsDetached(Signature))
                 arguments += string.Format(" -binary -content \"{0}\"", Data);
-            using (Process process = Process.Start(new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true }))
-            {
-                process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return process.ExitCode;
-            }
+            return UiDriver.OpenSsl(arguments, out _);
         }
 
         // The wizard as src/Program.cs builds it for these files (greeting page skipped), shown.
@@ -160,16 +144,14 @@ namespace LordeNix.Tests
             foreach (T task in Wizard.Engine.Context.Tasks)
                 Assert.True(task.Result.State != ProceedState.Error, task.Result.Message);
             UiDriver.Click(Wizard.NextButton);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (Wizard.Engine.ActivePage == page && watch.Elapsed.TotalSeconds < 60)
-                Application.DoEvents();
+            UiDriver.WaitUntil(() => Wizard.Engine.ActivePage != page);
             Assert.NotSame(page, Wizard.Engine.ActivePage);
         }
 
         // Ticks the tree cell of the signature rows the Signs page shows for these signers.
         static void Tick<T>(Wizard<T> Wizard, params CMS.Signature[] Signatures) where T : FileData
         {
-            DataGridView grid = (DataGridView)Wizard.Engine.ActivePage.Controls.Find("dataGridView", true).Single();
+            DataGridView grid = UiDriver.Find<DataGridView>(Wizard.Engine.ActivePage, "dataGridView");
             foreach (DataGridViewRow row in grid.Rows)
                 if (Signatures.Contains(row.Tag as CMS.Signature))
                     ((DataGridViewsRoutines.DataGridViewTextBoxCell_Tree)row.Cells["Column_FileSign"]).Checked = true;
@@ -276,9 +258,7 @@ namespace LordeNix.Tests
                 Next(wizard);   // Files: output = input
                 Next(wizard);   // Certificates
                 UiDriver.Click(wizard.NextButton);
-                Stopwatch watch = Stopwatch.StartNew();
-                while (!(wizard.Engine.ActivePage is AddSign_Results) && watch.Elapsed.TotalSeconds < 60)
-                    Application.DoEvents();
+                UiDriver.WaitUntil(() => wizard.Engine.ActivePage is AddSign_Results);
                 Assert.Equal(ProceedState.Error, wizard.Engine.Context.Tasks[0].Result.State);
             }
             Assert.Equal(before, File.ReadAllBytes(signature));
@@ -296,13 +276,11 @@ namespace LordeNix.Tests
                 Next(wizard);   // Files
                 File.WriteAllText(signature, "not a signature");
                 UiDriver.Click(wizard.NextButton);   // Analysis
-                Stopwatch watch = Stopwatch.StartNew();
-                while (!(wizard.Engine.ActivePage is CoSign_Signs) && watch.Elapsed.TotalSeconds < 60)
-                    Application.DoEvents();
+                UiDriver.WaitUntil(() => wizard.Engine.ActivePage is CoSign_Signs);
                 FileData_CoSign task = wizard.Engine.Context.Tasks[0];
                 Assert.Equal(ProceedState.Error, task.Result.State);
-                TextBox info = (TextBox)wizard.Engine.ActivePage.Controls.Find("textBox_Info", true).Single();
-                DataGridView grid = (DataGridView)wizard.Engine.ActivePage.Controls.Find("dataGridView", true).Single();
+                TextBox info = UiDriver.Find<TextBox>(wizard.Engine.ActivePage, "textBox_Info");
+                DataGridView grid = UiDriver.Find<DataGridView>(wizard.Engine.ActivePage, "dataGridView");
                 grid.ClearSelection();
                 grid.Rows[0].Selected = true;
                 Assert.Equal(task.Result.Message, info.Text);

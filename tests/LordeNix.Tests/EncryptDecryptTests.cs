@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading;
 using System.Windows.Forms;
 using LordeNix.Wizard;
 using SPS.UI.WinForms.CertificateStore;
@@ -20,51 +18,28 @@ namespace LordeNix.Tests
             Modals.ClearSettings();
         }
 
-        static readonly string CertDir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "lordenix-test");
         static readonly string[] Users = { "user1", "user2" };
 
-        /// <summary>Answers the modal windows a run opens: message boxes are recorded and closed, a certificate
-        /// store dialog gets the rows whose subject names one of PickNames selected and OK clicked.</summary>
-        class Dialogs : IDisposable
+        /// <summary>Modals that, in a certificate store dialog, pick the rows whose subject names one of PickNames and
+        /// click OK, and in Mono's file dialog type OpenFile as its file name and click Open.</summary>
+        class Dialogs : Modals
         {
-            public readonly List<string> Messages = new List<string>();
             public string[] PickNames = new string[0];
             public string OpenFile;
-            readonly System.Windows.Forms.Timer m_Timer = new System.Windows.Forms.Timer { Interval = 50 };
 
             public Dialogs()
             {
-                m_Timer.Tick += delegate
+                Answer = form =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    if (form is CertificateStore)
+                        UiDriver.Pick((CertificateStore)form, PickNames);
+                    else if (form.GetType().Name == "DialogForm")
                     {
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
-                            form.Close();
-                        }
-                        else if (form is CertificateStore)
-                        {
-                            CertificatesGrid grid = form.Controls.OfType<CertificatesGrid>().Single();
-                            grid.SelectedRows = grid.dataGridView.Rows.Cast<DataGridViewRow>()
-                                .Where(r => PickNames.Any(n => grid.GetCertificate(r).Subject.Contains(n))).ToList();
-                            UiDriver.Click(form.Controls.OfType<Button>().Single(b => b.Text == "OK"));
-                        }
-                        else if (form.GetType().Name == "DialogForm")
-                        {
-                            // Mono's file dialog: the name typed into its file name box, then Open.
-                            FileDialog dialog = (FileDialog)form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = OpenFile;
-                            UiDriver.Click((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
-                        }
+                        FileDialog dialog = (FileDialog)form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = OpenFile;
+                        UiDriver.Click((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
                     }
                 };
-                m_Timer.Start();
-            }
-
-            public void Dispose()
-            {
-                m_Timer.Dispose();
             }
         }
 
@@ -82,11 +57,6 @@ namespace LordeNix.Tests
             return path;
         }
 
-        static Control Find(Control parent, string name)
-        {
-            return parent.Controls.Find(name, true).Single();
-        }
-
         static void Next<T>(Wizard<T> wizard) where T : FileData
         {
             UiDriver.Click(wizard.NextButton);
@@ -95,12 +65,7 @@ namespace LordeNix.Tests
         /// <summary>Waits (pumping messages) until the wizard shows a page of type TPage.</summary>
         static TPage WaitFor<TPage, T>(Wizard<T> wizard) where T : FileData
         {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!(wizard.Engine.ActivePage is TPage) && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
+            UiDriver.WaitUntil(() => wizard.Engine.ActivePage is TPage);
             return Assert.IsAssignableFrom<TPage>(wizard.Engine.ActivePage);
         }
 
@@ -132,27 +97,16 @@ namespace LordeNix.Tests
             {
                 wizard.Show();
                 Application.DoEvents();
-                ((CheckBox)Find(WaitFor<Encrypt_Files, FileData_Encrypt>(wizard), "m_CheckBox_Base64")).Checked = base64;
+                UiDriver.Find<CheckBox>(WaitFor<Encrypt_Files, FileData_Encrypt>(wizard), "m_CheckBox_Base64").Checked = base64;
                 Next(wizard);
                 Encrypt_Certificates certificates = WaitFor<Encrypt_Certificates, FileData_Encrypt>(wizard);
-                UiDriver.Click(Find(certificates, "button_AddFromStore"));
+                UiDriver.Click(UiDriver.Find(certificates, "button_AddFromStore"));
                 Next(wizard);
                 WaitFor<Encrypt_Proceed, FileData_Encrypt>(wizard);
                 Next(wizard);
                 WaitFor<Encrypt_Results, FileData_Encrypt>(wizard);
                 Assert.Empty(dialogs.Messages);
                 return wizard.Engine.Context.Tasks.ToList();
-            }
-        }
-
-        static string Run(string file, string arguments)
-        {
-            using (Process process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true }))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, file + " " + arguments + ": " + output);
-                return output;
             }
         }
 
@@ -181,8 +135,8 @@ namespace LordeNix.Tests
                 foreach (string user in Users)
                 {
                     string output = Path.Combine(dir, user + "-" + i);
-                    Run("openssl", string.Format("cms -decrypt -inform {0} -in \"{1}\" -recip \"{2}.pem\" -inkey \"{2}.key\" -out \"{3}\"",
-                        base64 ? "PEM" : "DER", input, Path.Combine(CertDir, user), output));
+                    UiDriver.OpenSsl(string.Format("cms -decrypt -inform {0} -in \"{1}\" -recip \"{2}.pem\" -inkey \"{2}.key\" -out \"{3}\"",
+                        base64 ? "PEM" : "DER", input, Path.Combine(UiDriver.TestDir, user), output));
                     Assert.Equal(contents[i], File.ReadAllBytes(output));
                 }
             }
@@ -225,7 +179,7 @@ namespace LordeNix.Tests
             string plain = WriteFile(dir, "c.txt", new byte[] { 1, 2, 3 });
             string encrypted = plain + Properties.Resources.DefaultEncryptExtension;
             // The TSA certificate has no key in the user's store.
-            Run("openssl", string.Format("cms -encrypt -aes256 -outform DER -in \"{0}\" -out \"{1}\" \"{2}\"", plain, encrypted, Path.Combine(CertDir, "tsa.pem")));
+            UiDriver.OpenSsl(string.Format("cms -encrypt -aes256 -outform DER -in \"{0}\" -out \"{1}\" \"{2}\"", plain, encrypted, Path.Combine(UiDriver.TestDir, "tsa.pem")));
             File.Delete(plain);
 
             using (Wizard<FileData_Decrypt> wizard = DecryptWizard(encrypted))
@@ -236,7 +190,7 @@ namespace LordeNix.Tests
                 WaitFor<Decrypt_Files, FileData_Decrypt>(wizard);
                 Next(wizard);
                 Decrypt_Certificates page = WaitFor<Decrypt_Certificates, FileData_Decrypt>(wizard);
-                DataGridView grid = (DataGridView)Find(page, "dataGridView");
+                DataGridView grid = UiDriver.Find<DataGridView>(page, "dataGridView");
                 Assert.Equal(Properties.Resources.Text_CertificateNotFound, grid.Rows[0].Cells["Column_Certificate"].Value);
 
                 Next(wizard);
@@ -271,7 +225,7 @@ namespace LordeNix.Tests
         public void EncryptCertificates_AddFromFile_AddsACertificateOnce_AndReportsANonCertificate()
         {
             string dir = NewDir();
-            string user1 = Path.Combine(CertDir, "user1.cer"), junk = WriteFile(dir, "junk.cer", new byte[] { 1, 2, 3 });
+            string user1 = Path.Combine(UiDriver.TestDir, "user1.cer"), junk = WriteFile(dir, "junk.cer", new byte[] { 1, 2, 3 });
             using (Wizard<FileData_Encrypt> wizard = EncryptWizard(WriteFile(dir, "a.txt", new byte[] { 1 })))
             using (Dialogs dialogs = new Dialogs())
             {
@@ -283,7 +237,7 @@ namespace LordeNix.Tests
                 foreach (string file in new[] { user1, user1, junk })
                 {
                     dialogs.OpenFile = file;
-                    UiDriver.Click(Find(page, "button_AddFromFile"));
+                    UiDriver.Click(UiDriver.Find(page, "button_AddFromFile"));
                 }
                 Assert.Equal(new[]
                 {
@@ -291,7 +245,7 @@ namespace LordeNix.Tests
                     string.Format(Properties.Resources.CertificateStore_CertificateFromFileExists, "Test User One", user1),
                     string.Format(Properties.Resources.CertificateStore_CertificateFromFileCryptographicError, junk)
                 }, dialogs.Messages);
-                Assert.Single(((CertificatesGrid)Find(page, "certificatesGrid")).Certificates);
+                Assert.Single(UiDriver.Find<CertificatesGrid>(page, "certificatesGrid").Certificates);
             }
         }
 
@@ -305,7 +259,7 @@ namespace LordeNix.Tests
                 // Default recipients from the settings: an RSA user and the GOST token's certificate.
                 FileData_Encrypt.Initialize(false, new X509Certificate2Collection(new[]
                 {
-                    new X509Certificate2(Path.Combine(CertDir, "user1.cer")),
+                    new X509Certificate2(Path.Combine(UiDriver.TestDir, "user1.cer")),
                     new X509Certificate2(Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".lordenix-token", "token.cer"))
                 }));
                 wizard.Show();
@@ -317,7 +271,7 @@ namespace LordeNix.Tests
                 Application.DoEvents();
                 Assert.Same(page, wizard.Engine.ActivePage);
                 Assert.Equal(new[] { Properties.Resources.Text_DifferentEncryptAlgorithms }, dialogs.Messages);
-                Assert.Equal(2, ((CertificatesGrid)Find(page, "certificatesGrid")).SelectedRows.Count);
+                Assert.Equal(2, UiDriver.Find<CertificatesGrid>(page, "certificatesGrid").SelectedRows.Count);
             }
         }
 
@@ -327,10 +281,7 @@ namespace LordeNix.Tests
             string dir = NewDir();
             string encrypted = EncryptForBothUsers(false, WriteFile(dir, "a.txt", new byte[] { 5 }))[0].OutputFile;
             File.Delete(Path.Combine(dir, "a.txt"));
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadOnly);
-            X509Certificate2 user2 = store.Certificates.Find(X509FindType.FindBySubjectName, "Test User Two", false)[0];
-            store.Close();
+            X509Certificate2 user2 = UiDriver.Certificate("Test User Two");
             foreach (string expected in new[] { "Test User One", "Test User Two" })
             {
                 if (expected == "Test User Two")

@@ -24,37 +24,6 @@ namespace LordeNix.Tests
             FileData_Sign.SignatureTimestamp_TSA = null;
         }
 
-        static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
-
-        // Answers every modal form of type T that opens while the returned timer runs, as a user would.
-        static Timer AnswerEach<T>(Action<T> answer) where T : Form
-        {
-            HashSet<Form> answered = new HashSet<Form>();
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (T form in Application.OpenForms.OfType<T>().ToList())
-                    if (form.Visible && answered.Add(form))
-                        answer(form);
-            };
-            timer.Start();
-            return timer;
-        }
-
-        static void WaitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!condition())
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-        }
-
         static string[] MakeFiles(string dir, int count)
         {
             Directory.CreateDirectory(dir);
@@ -82,13 +51,13 @@ namespace LordeNix.Tests
         // Adds the token certificate on Sign_Certificates through the token button and its picker.
         static void AddTokenCertificate(Control page)
         {
-            using (AnswerEach<CertificateStoreTokenGost>(store =>
+            using (UiDriver.AnswerEach<CertificateStoreTokenGost>(store =>
             {
                 CertificatesGrid grid = store.Controls.OfType<CertificatesGrid>().Single();
                 grid.dataGridView.Rows[0].Selected = true;
                 store.AcceptButton.PerformClick();
             }))
-                UiDriver.Click(Find<Button>(page, "button_AddFromTokenGost"));
+                UiDriver.Click(UiDriver.Find<Button>(page, "button_AddFromTokenGost"));
         }
 
         // Signs files in the Sign wizard with the token certificate; pins[i] answers the i-th PIN prompt (null cancels it).
@@ -98,7 +67,7 @@ namespace LordeNix.Tests
             List<bool> repeats = new List<bool>();
             using (Wizard<FileData_Sign> wizard = SignWizard(files))
             {
-                Find<CheckBox>(wizard, "checkBox_Attached").Checked = !detached;
+                UiDriver.Find<CheckBox>(wizard, "checkBox_Attached").Checked = !detached;
                 UiDriver.Click(wizard.NextButton);
                 Assert.IsType<Sign_Certificates>(wizard.Engine.ActivePage);
                 AddTokenCertificate(wizard.Engine.ActivePage);
@@ -106,16 +75,16 @@ namespace LordeNix.Tests
                 Assert.True(FileData_Sign.TokenGostMode);
                 Assert.IsType<Sign_Proceed>(wizard.Engine.ActivePage);
 
-                using (AnswerEach<EnterPin>(prompt =>
+                using (UiDriver.AnswerEach<EnterPin>(prompt =>
                 {
-                    repeats.Add(Find<Label>(prompt, "label_WrongPin").Visible);
+                    repeats.Add(UiDriver.Find<Label>(prompt, "label_WrongPin").Visible);
                     string pin = pins[repeats.Count - 1];
-                    Find<TextBox>(prompt, "textBox_Pin").Text = pin;
-                    Find<Button>(prompt, pin == null ? "button_Cancel" : "button_OK").PerformClick();
+                    UiDriver.Find<TextBox>(prompt, "textBox_Pin").Text = pin;
+                    UiDriver.Find<Button>(prompt, pin == null ? "button_Cancel" : "button_OK").PerformClick();
                 }))
                 {
                     UiDriver.Click(wizard.NextButton);
-                    WaitFor(() => wizard.Engine.ActivePage is Sign_Results);
+                    UiDriver.WaitFor(() => wizard.Engine.ActivePage is Sign_Results);
                 }
             }
             return repeats;
@@ -143,8 +112,8 @@ namespace LordeNix.Tests
                 Application.DoEvents();
                 UiDriver.Click(wizard.NextButton);
                 UiDriver.Click(wizard.NextButton);
-                WaitFor(() => wizard.Engine.ActivePage is Verify_Certificates);
-                DataGridView grid = Find<DataGridView>(wizard.Engine.ActivePage, "dataGridView");
+                UiDriver.WaitFor(() => wizard.Engine.ActivePage is Verify_Certificates);
+                DataGridView grid = UiDriver.Find<DataGridView>(wizard.Engine.ActivePage, "dataGridView");
                 List<DataGridViewRow> signatures = grid.Rows.Cast<DataGridViewRow>().Where(r => r.Tag is CMS.Signature).ToList();
                 Assert.Equal(2, signatures.Count);
                 // GOST R 34.11-94 digest with a GOST R 34.10-2001 key.
@@ -175,16 +144,16 @@ namespace LordeNix.Tests
             {
                 UiDriver.Click(wizard.NextButton);
                 Control page = wizard.Engine.ActivePage;
-                Find<RadioButton>(page, "radioButton_Include_WholeChain").Checked = true;
+                UiDriver.Find<RadioButton>(page, "radioButton_Include_WholeChain").Checked = true;
                 AddTokenCertificate(page);
                 // The token cannot build a chain, and store certificates cannot join a token one.
-                Assert.False(Find<RadioButton>(page, "radioButton_Include_WholeChain").Enabled);
-                Assert.True(Find<RadioButton>(page, "radioButton_Include_EndCertOnly").Checked);
-                Assert.False(Find<Button>(page, "button_AddFromStore").Enabled);
+                Assert.False(UiDriver.Find<RadioButton>(page, "radioButton_Include_WholeChain").Enabled);
+                Assert.True(UiDriver.Find<RadioButton>(page, "radioButton_Include_EndCertOnly").Checked);
+                Assert.False(UiDriver.Find<Button>(page, "button_AddFromStore").Enabled);
 
-                UiDriver.Click(Find<Button>(page, "button_RemoveAll"));
-                Assert.True(Find<Button>(page, "button_AddFromStore").Enabled);
-                Assert.True(Find<RadioButton>(page, "radioButton_Include_WholeChain").Enabled);
+                UiDriver.Click(UiDriver.Find<Button>(page, "button_RemoveAll"));
+                Assert.True(UiDriver.Find<Button>(page, "button_AddFromStore").Enabled);
+                Assert.True(UiDriver.Find<RadioButton>(page, "radioButton_Include_WholeChain").Enabled);
             }
         }
 
@@ -224,7 +193,7 @@ namespace LordeNix.Tests
         static string ShowProperties(Control page)
         {
             string shown = null;
-            using (AnswerEach<Form>(form =>
+            using (UiDriver.AnswerEach<Form>(form =>
             {
                 TextBox box = form.Controls.OfType<TextBox>().SingleOrDefault(b => b.ReadOnly && b.Multiline);
                 if (box == null)
@@ -232,7 +201,7 @@ namespace LordeNix.Tests
                 shown = form.Text + "\n" + box.Text;
                 form.Close();
             }))
-                UiDriver.Click(Find<Button>(page, "button_Properties"));
+                UiDriver.Click(UiDriver.Find<Button>(page, "button_Properties"));
             return shown;
         }
 
@@ -253,9 +222,9 @@ namespace LordeNix.Tests
                 AddTokenCertificate(page);
                 AssertShowsFields(ShowProperties(page), TokenGost.GetCertificates()[0]);
 
-                UiDriver.Click(Find<Button>(page, "button_RemoveAll"));
+                UiDriver.Click(UiDriver.Find<Button>(page, "button_RemoveAll"));
                 X509Certificate2 rsa = null;
-                using (AnswerEach<CertificateStore>(store =>
+                using (UiDriver.AnswerEach<CertificateStore>(store =>
                 {
                     CertificatesGrid grid = store.Controls.OfType<CertificatesGrid>().Single();
                     DataGridViewRow row = grid.dataGridView.Rows.Cast<DataGridViewRow>().First(r => grid.GetCertificate(r).Subject.Contains("Test User One"));
@@ -263,7 +232,7 @@ namespace LordeNix.Tests
                     grid.SelectRow(row);
                     store.AcceptButton.PerformClick();
                 }))
-                    UiDriver.Click(Find<Button>(page, "button_AddFromStore"));
+                    UiDriver.Click(UiDriver.Find<Button>(page, "button_AddFromStore"));
                 AssertShowsFields(ShowProperties(page), rsa);
             }
         }

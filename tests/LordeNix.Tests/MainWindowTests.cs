@@ -7,11 +7,6 @@ namespace LordeNix.Tests
 {
     public class MainWindowTests
     {
-        static Control Find(Control parent, string name)
-        {
-            return parent.Controls.Find(name, true).Single();
-        }
-
         static string[] ItemNames(Control section)
         {
             return ((Section)section).Items.Select(i => i.Name).ToArray();
@@ -24,20 +19,20 @@ namespace LordeNix.Tests
             {
                 form.Show();
                 Application.DoEvents();
-                Control left = Find(form, "LeftPanel");
+                Control left = UiDriver.Find(form, "LeftPanel");
                 Assert.Equal(new[] { "Crypt", "Sign", "Help", "Exit" }, left.Controls.Cast<Control>().Select(c => c.Name));
-                Control crypt = Find(form, "Section_Crypt"), sign = Find(form, "Section_Sign"), help = Find(form, "Section_Help");
+                Control crypt = UiDriver.Find(form, "Section_Crypt"), sign = UiDriver.Find(form, "Section_Sign"), help = UiDriver.Find(form, "Section_Help");
                 Assert.Equal(new[] { "Encrypt", "Decrypt" }, ItemNames(crypt));
                 Assert.Equal(new[] { "Sign", "Verify", "AddSign", "CoSign", "DeleteSign" }, ItemNames(sign));
                 Assert.Equal(new[] { "About", "Licenses", "Update", "Settings" }, ItemNames(help));
                 Assert.True(crypt.Visible && !sign.Visible && !help.Visible);
 
-                UiDriver.Click(Find(left, "Sign"));
+                UiDriver.Click(UiDriver.Find(left, "Sign"));
                 Assert.True(!crypt.Visible && sign.Visible && !help.Visible);
-                UiDriver.Click(Find(left, "Help"));
+                UiDriver.Click(UiDriver.Find(left, "Help"));
                 Assert.True(!crypt.Visible && !sign.Visible && help.Visible);
 
-                UiDriver.Click(Find(left, "Exit"));
+                UiDriver.Click(UiDriver.Find(left, "Exit"));
                 Assert.False(form.Visible);
             }
         }

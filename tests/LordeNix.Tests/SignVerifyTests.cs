@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,7 +16,6 @@ namespace LordeNix.Tests
 {
     public class SignVerifyTests : IDisposable
     {
-        static readonly string TestDir = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "lordenix-test");
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "lordenix-sign-" + Guid.NewGuid().ToString("N"));
 
         public SignVerifyTests()
@@ -38,76 +36,6 @@ namespace LordeNix.Tests
 
         #region Helpers
 
-        static X509Certificate2 Certificate(string CommonName)
-        {
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadOnly);
-            X509Certificate2 certificate = store.Certificates.Cast<X509Certificate2>().Single(c => c.Subject.Contains("CN=" + CommonName));
-            store.Close();
-            return certificate;
-        }
-
-        static X509Certificate2Collection Certificates(params string[] CommonNames)
-        {
-            return new X509Certificate2Collection(CommonNames.Select(Certificate).ToArray());
-        }
-
-        static T Find<T>(Control Parent, string Name) where T : Control
-        {
-            return (T)Parent.Controls.Find(Name, true).Single();
-        }
-
-        static void WaitFor(Func<bool> Condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!Condition())
-            {
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "timed out");
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        /// <summary>Runs Action on each modal form of type T that opens while Body runs (message boxes, dialogs).</summary>
-        static List<string> WhenModal<T>(Action<T> Handle, Action Body) where T : Form
-        {
-            List<string> shown = new List<string>();
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                foreach (T form in Application.OpenForms.OfType<T>().Where(f => f.Modal).ToList())
-                {
-                    shown.Add(form.Text);
-                    Handle(form);
-                }
-            };
-            timer.Start();
-            try
-            {
-                Body();
-            }
-            finally
-            {
-                timer.Stop();
-            }
-            return shown;
-        }
-
-        /// <summary>Message boxes shown while Body runs, closed as the user would; returns their texts.</summary>
-        static List<string> MessageBoxes(Action Body)
-        {
-            List<string> texts = new List<string>();
-            WhenModal<Form>(form =>
-            {
-                FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-                if (text == null)
-                    return;
-                texts.Add((string)text.GetValue(form));
-                form.DialogResult = DialogResult.OK;
-            }, Body);
-            return texts;
-        }
-
         string NewFile(string Name, string Text)
         {
             string path = Path.Combine(m_Dir, Name);
@@ -126,8 +54,8 @@ namespace LordeNix.Tests
             wizard.Show();
             Application.DoEvents();
             Assert.IsType<Sign_Files>(wizard.Engine.ActivePage);
-            Assert.Equal(!Detached, Find<CheckBox>(wizard, "checkBox_Attached").Checked);
-            Assert.Equal(Base64, Find<CheckBox>(wizard, "m_CheckBox_Base64").Checked);
+            Assert.Equal(!Detached, UiDriver.Find<CheckBox>(wizard, "checkBox_Attached").Checked);
+            Assert.Equal(Base64, UiDriver.Find<CheckBox>(wizard, "m_CheckBox_Base64").Checked);
             UiDriver.Click(wizard.NextButton);
             Assert.IsType<Sign_Certificates>(wizard.Engine.ActivePage);
             UiDriver.Click(wizard.NextButton);
@@ -136,7 +64,7 @@ namespace LordeNix.Tests
             UiDriver.Click(wizard.NextButton);
             Assert.IsType<Sign_Proceed>(wizard.Engine.ActivePage);
             UiDriver.Click(wizard.NextButton);
-            WaitFor(() => wizard.Engine.ActivePage is Sign_Results);
+            UiDriver.WaitFor(() => wizard.Engine.ActivePage is Sign_Results);
             Assert.All(context.Tasks, t => Assert.True(t.Result.State == ProceedState.OK, t.Result.Message));
             return wizard;
         }
@@ -161,8 +89,8 @@ namespace LordeNix.Tests
             UiDriver.Click(Wizard.NextButton);
             Assert.IsType<Verify_Proceed>(Wizard.Engine.ActivePage);
             UiDriver.Click(Wizard.NextButton);
-            WaitFor(() => Wizard.Engine.ActivePage is Verify_Certificates);
-            DataGridView grid = Find<DataGridView>(Wizard.Engine.ActivePage, "dataGridView");
+            UiDriver.WaitFor(() => Wizard.Engine.ActivePage is Verify_Certificates);
+            DataGridView grid = UiDriver.Find<DataGridView>(Wizard.Engine.ActivePage, "dataGridView");
             return grid.Rows.Cast<DataGridViewRow>().Select(r => Tuple.Create((string)r.Cells["Column_FileSign"].Value, (string)r.Cells["Column_SignStatus"].Value)).ToList();
         }
 
@@ -176,16 +104,10 @@ namespace LordeNix.Tests
         {
             string der = Path.Combine(m_Dir, Guid.NewGuid().ToString("N") + ".der"), output = der + ".out";
             File.WriteAllBytes(der, Der(SignatureFile, Base64));
-            string arguments = string.Format("cms -verify -inform DER -in \"{0}\" -CAfile \"{1}\" -purpose any -out \"{2}\"", der, Path.Combine(TestDir, "ca.pem"), output);
+            string arguments = string.Format("cms -verify -inform DER -in \"{0}\" -CAfile \"{1}\" -purpose any -out \"{2}\"", der, Path.Combine(UiDriver.TestDir, "ca.pem"), output);
             if (Content != null)
                 arguments += string.Format(" -binary -content \"{0}\"", Content);
-            ProcessStartInfo info = new ProcessStartInfo("openssl", arguments) { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(info))
-            {
-                string error = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, error);
-            }
+            UiDriver.OpenSsl(arguments);
             return File.ReadAllBytes(output);
         }
 
@@ -201,7 +123,7 @@ namespace LordeNix.Tests
             foreach (string[] signers in new[] { new[] { "Test User One" }, new[] { "Test User One", "Test User Two" } })
             {
                 string[] files = { NewFile("a" + signers.Length + ".txt", "first file\n"), NewFile("b" + signers.Length + ".bin", "second\0file") };
-                using (Wizard<FileData_Sign> wizard = Sign(files, Certificates(signers), Detached, Base64))
+                using (Wizard<FileData_Sign> wizard = Sign(files, UiDriver.Certificates(signers), Detached, Base64))
                 {
                     Assert.All(wizard.Engine.Context.Tasks, t => Assert.True(ProceedState.OK == t.Result.State, t.Result.Message));
                     Assert.Equal(files.Select(f => f + ".sig"), wizard.Engine.Context.Tasks.Select(t => t.OutputFile));
@@ -234,14 +156,14 @@ namespace LordeNix.Tests
         public void Verify_FileChangedAfterSigning_ShowsTheSignatureInvalid()
         {
             string file = NewFile("changed.txt", "original");
-            Sign(new[] { file }, Certificates("Test User One"), true, false).Dispose();
+            Sign(new[] { file }, UiDriver.Certificates("Test User One"), true, false).Dispose();
             File.WriteAllText(file, "changed!");
             using (Wizard<FileData_Verify> wizard = OpenVerify(file + ".sig"))
             {
                 List<Tuple<string, string>> rows = Verify(wizard);
                 Assert.Equal(Tuple.Create("Test User One", Properties.Resources.Text_Error), rows[1]);
                 UiDriver.Click(wizard.NextButton);
-                DataGridView results = Find<DataGridView>(Assert.IsType<Verify_Results>(wizard.Engine.ActivePage), "dataGridView");
+                DataGridView results = UiDriver.Find<DataGridView>(Assert.IsType<Verify_Results>(wizard.Engine.ActivePage), "dataGridView");
                 Assert.Equal(Properties.Resources.Text_Error, results.Rows[0].Cells["Column_Result"].Value);
             }
         }
@@ -250,12 +172,15 @@ namespace LordeNix.Tests
         public void Verify_DetachedSignatureWithoutItsSourceFile_IsReportedAndStaysOnTheFilesPage()
         {
             string file = NewFile("lost.txt", "content");
-            Sign(new[] { file }, Certificates("Test User One"), true, false).Dispose();
+            Sign(new[] { file }, UiDriver.Certificates("Test User One"), true, false).Dispose();
             File.Delete(file);
             using (Wizard<FileData_Verify> wizard = OpenVerify(file + ".sig"))
             {
-                List<string> messages = MessageBoxes(() => UiDriver.Click(wizard.NextButton));
-                Assert.Equal(new[] { Properties.Resources.Text_SourceFileNotSet }, messages);
+                using (Modals modals = new Modals())
+                {
+                    UiDriver.Click(wizard.NextButton);
+                    Assert.Equal(new[] { Properties.Resources.Text_SourceFileNotSet }, modals.Messages);
+                }
                 Assert.IsType<Verify_Files>(wizard.Engine.ActivePage);
             }
         }
@@ -264,17 +189,18 @@ namespace LordeNix.Tests
         public void Sign_SignerLocationTypedOnSignCAdES_IsASignedAttribute()
         {
             string file = NewFile("located.txt", "here");
-            Sign(new[] { file }, Certificates("Test User One"), false, false, cades =>
+            Sign(new[] { file }, UiDriver.Certificates("Test User One"), false, false, cades =>
             {
-                Find<SPS.UI.CollapsableGroupBox_CheckBox>(cades, "collapsableGroupBox_CheckBox_SignerLocation").Checked = true;
-                WhenModal<LordeNix.Wizard.Sign.GetSignerLocation>(dialog =>
+                UiDriver.Find<SPS.UI.CollapsableGroupBox_CheckBox>(cades, "collapsableGroupBox_CheckBox_SignerLocation").Checked = true;
+                using (UiDriver.AnswerEach<LordeNix.Wizard.Sign.GetSignerLocation>(dialog =>
                 {
-                    Find<TextBox>(dialog, "textBox_Country").Text = "DE";
-                    Find<TextBox>(dialog, "textBox_Locality").Text = "Berlin";
-                    Find<TextBox>(dialog, "textBox_PostalAddress_2").Text = "Street 1";
-                    UiDriver.Click(Find<Button>(dialog, "button_OK"));
-                }, () => UiDriver.Click(Find<Button>(cades, "button_EditSignerLocation")));
-                Assert.Equal("DE; Berlin; Street 1", Find<TextBox>(cades, "textBox_SignerLocation").Text);
+                    UiDriver.Find<TextBox>(dialog, "textBox_Country").Text = "DE";
+                    UiDriver.Find<TextBox>(dialog, "textBox_Locality").Text = "Berlin";
+                    UiDriver.Find<TextBox>(dialog, "textBox_PostalAddress_2").Text = "Street 1";
+                    UiDriver.Click(UiDriver.Find<Button>(dialog, "button_OK"));
+                }))
+                    UiDriver.Click(UiDriver.Find<Button>(cades, "button_EditSignerLocation"));
+                Assert.Equal("DE; Berlin; Street 1", UiDriver.Find<TextBox>(cades, "textBox_SignerLocation").Text);
             }).Dispose();
             Assert.Null(SPS.Crypto.CMS.SignedAttibutesPreprocess);
             OpenSslVerify(file + ".sig", false, null);
@@ -292,9 +218,9 @@ namespace LordeNix.Tests
         {
             string[] files = { NewFile("to encrypt 1.txt", "one"), NewFile("to encrypt 2.txt", "two") };
             string[] arguments;
-            using (Wizard<FileData_Sign> wizard = Sign(files, Certificates("Test User One"), false, false))
+            using (Wizard<FileData_Sign> wizard = Sign(files, UiDriver.Certificates("Test User One"), false, false))
             {
-                CheckBox encrypt = Find<CheckBox>(wizard.Engine.ActivePage, "checkBox_Encrypt");
+                CheckBox encrypt = UiDriver.Find<CheckBox>(wizard.Engine.ActivePage, "checkBox_Encrypt");
                 encrypt.Checked = true;
                 Assert.Equal("-e", wizard.ApplicationKey);
                 // PostClosing starts LordeNix.exe with ApplicationKey and the quoted outputs of the OK tasks.
@@ -314,7 +240,7 @@ namespace LordeNix.Tests
                 wizard.Show();
                 Application.DoEvents();
                 Encrypt_Files page = Assert.IsType<Encrypt_Files>(wizard.Engine.ActivePage);
-                Assert.Equal(files.Select(f => f + ".sig"), Find<FilesGrid>(page, "filesGrid").FileEntries.Select(e => e.InputFile));
+                Assert.Equal(files.Select(f => f + ".sig"), UiDriver.Find<FilesGrid>(page, "filesGrid").FileEntries.Select(e => e.InputFile));
             }
         }
 
@@ -322,7 +248,7 @@ namespace LordeNix.Tests
         public void SignResults_DetachedSignatures_OfferNoEncryption()
         {
             string file = NewFile("detached.txt", "d");
-            using (Wizard<FileData_Sign> wizard = Sign(new[] { file }, Certificates("Test User One"), true, false))
+            using (Wizard<FileData_Sign> wizard = Sign(new[] { file }, UiDriver.Certificates("Test User One"), true, false))
                 Assert.Empty(wizard.Engine.ActivePage.Controls.Find("checkBox_Encrypt", true));
         }
     }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using LordeNix.Wizard;
 using Org.BouncyCastle.Cms;
@@ -25,8 +24,6 @@ namespace LordeNix.Tests
         const string MessageStampOid = "1.2.840.113549.1.9.16.2.20";
         const string SignatureStampOid = "1.2.840.113549.1.9.16.2.14";
         const string CAdESStampOid = "1.2.840.113549.1.9.16.2.25";
-
-        static readonly string CertFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "lordenix-test");
 
         readonly string m_Folder = Path.Combine(Path.GetTempPath(), "lordenix-ts-" + Guid.NewGuid().ToString("N"));
         readonly List<Tsa> m_Servers = new List<Tsa>();
@@ -109,13 +106,13 @@ namespace LordeNix.Tests
                 // The details of a stamp, as the stamp's link opens them.
                 CMS.TimeStamp first = (CMS.TimeStamp)stamps[0].Tag;
                 Dictionary<string, string> details = null;
-                WhenShown<TimeStampInfo>(form =>
+                using (UiDriver.AnswerEach<TimeStampInfo>(form =>
                 {
                     details = new[] { "textBox_TimeStamp_PolicyID", "textBox_TimeStamp_SerialNumber", "textBox_TimeStamp_Time", "textBox_TimeStamp_HashAlgorithm", "textBox_Service_TSAName", "linkLabel_Service_TSACertificate" }
-                        .ToDictionary(n => n, n => Find(form, n).Text);
+                        .ToDictionary(n => n, n => UiDriver.Find(form, n).Text);
                     form.Close();
-                });
-                CryptoRoutines.ShowTimeStampInfo(wizard, null, first);
+                }))
+                    CryptoRoutines.ShowTimeStampInfo(wizard, null, first);
                 Org.BouncyCastle.Tsp.TimeStampTokenInfo info = new Org.BouncyCastle.Tsp.TimeStampToken(new CmsSignedData(first.EncodedTimeStamp)).TimeStampInfo;
                 Assert.Equal("1.3.6.1.4.1.99999.1.1", details["textBox_TimeStamp_PolicyID"]);
                 Assert.Equal(Hex.ToHexString(info.SerialNumber.ToByteArray()).ToUpperInvariant(), details["textBox_TimeStamp_SerialNumber"]);
@@ -140,15 +137,15 @@ namespace LordeNix.Tests
             signed = SignFile(page =>
             {
                 TypeCAdESAddress(page, basic);
-                WhenShown<ConnectionSettingsUI>(form =>
+                using (UiDriver.AnswerEach<ConnectionSettingsUI>(form =>
                 {
-                    ComboBox authType = (ComboBox)Find(form, "comboBox_Tsp_AuthType");
+                    ComboBox authType = UiDriver.Find<ComboBox>(form, "comboBox_Tsp_AuthType");
                     authType.SelectedItem = "Basic";
-                    Find(form, "textBox_Tsp_Username").Text = "alice";
-                    Find(form, "textBox_Tsp_Password").Text = "secret";
-                    ((Button)Find(form, "button_OK")).PerformClick();
-                });
-                UiDriver.Click(Find(page, "button_CAdES_Settings"));
+                    UiDriver.Find(form, "textBox_Tsp_Username").Text = "alice";
+                    UiDriver.Find(form, "textBox_Tsp_Password").Text = "secret";
+                    UiDriver.Find<Button>(form, "button_OK").PerformClick();
+                }))
+                    UiDriver.Click(UiDriver.Find(page, "button_CAdES_Settings"));
             });
             signer = SingleSigner(signed);
             OpensslVerify(Tokens(signer, CAdESStampOid).Single(), "-data", Write("value.bin", signer.GetSignature()));
@@ -197,20 +194,20 @@ namespace LordeNix.Tests
             using (Wizard<FileData_Sign> wizard = SignWizard(Write("data.txt", "x")))
             {
                 Control page = GoToCAdESPage(wizard);
-                TSA_View2 message = (TSA_View2)Find(page, "tsa_View_MessageTimestamp");
+                TSA_View2 message = UiDriver.Find<TSA_View2>(page, "tsa_View_MessageTimestamp");
                 Tick(page, "tsa_View_MessageTimestamp", "TSA One");
-                ((CollapsableGroupBox_CheckBox)Find(page, "collapsableGroupBox_CheckBox_CAdES")).Checked = true;
+                UiDriver.Find<CollapsableGroupBox_CheckBox>(page, "collapsableGroupBox_CheckBox_CAdES").Checked = true;
                 Assert.False(message.Checked);
                 Assert.False(message.Enabled);
                 Assert.Null(message.TSA);
 
-                TextBox address = (TextBox)Find(page, "textBox_CAdES_Address");
+                TextBox address = UiDriver.Find<TextBox>(page, "textBox_CAdES_Address");
                 Assert.False(LeaveForNext(address, "http://"));
-                Assert.Null(Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag);
+                Assert.Null(UiDriver.Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag);
 
                 Assert.True(LeaveForNext(address, "127.0.0.1:8080/tsa"));
                 Assert.Equal("http://127.0.0.1:8080/tsa", address.Text);
-                Assert.Equal("http://127.0.0.1:8080/tsa", ((ConnectionSettings)Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag).Uri);
+                Assert.Equal("http://127.0.0.1:8080/tsa", ((ConnectionSettings)UiDriver.Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag).Uri);
             }
         }
 
@@ -222,18 +219,18 @@ namespace LordeNix.Tests
             using (Wizard<FileData_Sign> wizard = SignWizard(Write("data.txt", "x")))
             {
                 Control page = GoToCAdESPage(wizard);
-                CheckedListBox list = (CheckedListBox)Find(Find(page, "tsa_View_SignatureTimestamp"), "checkedListBox");
+                CheckedListBox list = UiDriver.Find<CheckedListBox>(UiDriver.Find(page, "tsa_View_SignatureTimestamp"), "checkedListBox");
                 Assert.Equal(new[] { "TSA One", "TSA Two" }, list.Items.Cast<string>());
 
-                ((CollapsableGroupBox_CheckBox)Find(page, "collapsableGroupBox_CheckBox_CAdES")).Checked = true;
-                WhenShown<ChooseTSA>(form =>
+                UiDriver.Find<CollapsableGroupBox_CheckBox>(page, "collapsableGroupBox_CheckBox_CAdES").Checked = true;
+                using (UiDriver.AnswerEach<ChooseTSA>(form =>
                 {
-                    ((ListBox)Find(form, "listBox")).SelectedItem = "TSA Two";
-                    ((Button)Find(form, "button_OK")).PerformClick();
-                });
-                UiDriver.Click(Find(page, "button_CAdES_Choose"));
-                Assert.Equal(two, Find(page, "textBox_CAdES_Address").Text);
-                Assert.Equal(two, ((ConnectionSettings)Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag).Uri);
+                    UiDriver.Find<ListBox>(form, "listBox").SelectedItem = "TSA Two";
+                    UiDriver.Find<Button>(form, "button_OK").PerformClick();
+                }))
+                    UiDriver.Click(UiDriver.Find(page, "button_CAdES_Choose"));
+                Assert.Equal(two, UiDriver.Find(page, "textBox_CAdES_Address").Text);
+                Assert.Equal(two, ((ConnectionSettings)UiDriver.Find(page, "collapsableGroupBox_CheckBox_CAdES").Tag).Uri);
             }
         }
 
@@ -291,8 +288,7 @@ namespace LordeNix.Tests
                 chooseStamps(page);
                 Next(wizard);
                 Next(wizard);
-                for (DateTime end = DateTime.Now.AddSeconds(30); !(wizard.Engine.ActivePage is Sign_Results) && DateTime.Now < end; )
-                    Application.DoEvents();
+                UiDriver.WaitUntil(() => wizard.Engine.ActivePage is Sign_Results, 30);
                 Assert.IsType<Sign_Results>(wizard.Engine.ActivePage);
                 return wizard.Engine.Context.Tasks.Single();
             }
@@ -304,7 +300,7 @@ namespace LordeNix.Tests
             Settings settings = Settings.Load();
             settings.Base64Sign = false;
             settings.AttachedSign = true;
-            settings.DefaultCertificatesSign = new X509Certificate2Collection(UserOne());
+            settings.DefaultCertificatesSign = UiDriver.Certificates("Test User One");
             FileData_Sign.CAdES_ConnectionSettings = null;
             FileData_Sign.MessageTimestamp_TSA = null;
             FileData_Sign.SignatureTimestamp_TSA = null;
@@ -348,7 +344,7 @@ namespace LordeNix.Tests
             while (!(wizard.Engine.ActivePage is Verify_Files))
                 Next(wizard);
             // The content is not extracted: the row's X button.
-            DataGridView files = (DataGridView)Find(wizard.Engine.ActivePage, "filesGrid_Attached");
+            DataGridView files = UiDriver.Find<DataGridView>(wizard.Engine.ActivePage, "filesGrid_Attached");
             typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(files, new object[] { new DataGridViewCellEventArgs(files.Columns["Column_AttachedNotSaveButton"].Index, 0) });
             for (DateTime end = DateTime.Now.AddSeconds(30); !(wizard.Engine.ActivePage is Verify_Certificates) && DateTime.Now < end; )
@@ -360,7 +356,7 @@ namespace LordeNix.Tests
             Assert.IsType<Verify_Certificates>(wizard.Engine.ActivePage);
             FileData_Verify task = wizard.Engine.Context.Tasks.Single();
             Assert.True(task.Result.State == ProceedState.OK, task.Result.Message);
-            return ((DataGridView)Find(wizard.Engine.ActivePage, "dataGridView")).Rows.Cast<DataGridViewRow>().ToList();
+            return UiDriver.Find<DataGridView>(wizard.Engine.ActivePage, "dataGridView").Rows.Cast<DataGridViewRow>().ToList();
         }
 
         static void Next<T>(SPS.UI.WinForms.Wizard.WizardBase<T> wizard)
@@ -371,9 +367,9 @@ namespace LordeNix.Tests
         /// <summary>Ticks the named services in a stamp view, as a user checks its box and items.</summary>
         static void Tick(Control page, string view, params string[] names)
         {
-            TSA_View2 tsaView = (TSA_View2)Find(page, view);
+            TSA_View2 tsaView = UiDriver.Find<TSA_View2>(page, view);
             tsaView.Checked = true;
-            CheckedListBox list = (CheckedListBox)Find(tsaView, "checkedListBox");
+            CheckedListBox list = UiDriver.Find<CheckedListBox>(tsaView, "checkedListBox");
             foreach (string name in names)
                 list.SetItemChecked(list.Items.IndexOf(name), true);
         }
@@ -381,8 +377,8 @@ namespace LordeNix.Tests
         /// <summary>Checks the CAdES box and types the address; leaving the box validates it.</summary>
         static void TypeCAdESAddress(Control page, string uri)
         {
-            ((CollapsableGroupBox_CheckBox)Find(page, "collapsableGroupBox_CheckBox_CAdES")).Checked = true;
-            TextBox address = (TextBox)Find(page, "textBox_CAdES_Address");
+            UiDriver.Find<CollapsableGroupBox_CheckBox>(page, "collapsableGroupBox_CheckBox_CAdES").Checked = true;
+            TextBox address = UiDriver.Find<TextBox>(page, "textBox_CAdES_Address");
             Assert.True(LeaveForNext(address, uri));
         }
 
@@ -395,40 +391,6 @@ namespace LordeNix.Tests
             ((Wizard<FileData_Sign>)box.FindForm()).NextButton.Focus();
             Application.DoEvents();
             return !box.Focused;
-        }
-
-        /// <summary>Runs act on the first form of type T once it is open (for modal dialogs).</summary>
-        static void WhenShown<T>(Action<T> act) where T : Form
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                timer.Dispose();
-                act(form);
-            };
-            timer.Start();
-        }
-
-        static Control Find(Control parent, string name)
-        {
-            return parent.Controls.Find(name, true).Single();
-        }
-
-        static X509Certificate2 UserOne()
-        {
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadOnly);
-            try
-            {
-                return store.Certificates.Find(X509FindType.FindBySubjectName, "Test User One", false)[0];
-            }
-            finally
-            {
-                store.Close();
-            }
         }
 
         static SignerInformation SingleSigner(string signed)
@@ -449,19 +411,8 @@ namespace LordeNix.Tests
         void OpensslVerify(byte[] token, string dataOption, string dataFile)
         {
             string tokenFile = Write("token-" + Guid.NewGuid().ToString("N") + ".der", token);
-            ProcessStartInfo start = new ProcessStartInfo("openssl", string.Format("ts -verify -token_in -in \"{0}\" {1} \"{2}\" -CAfile \"{3}\"",
-                tokenFile, dataOption, dataFile, Path.Combine(CertFolder, "ca.pem")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0 && output.Contains("Verification: OK"), output);
-            }
+            Assert.Contains("Verification: OK", UiDriver.OpenSsl(string.Format("ts -verify -token_in -in \"{0}\" {1} \"{2}\" -CAfile \"{3}\"",
+                tokenFile, dataOption, dataFile, Path.Combine(UiDriver.TestDir, "ca.pem"))));
         }
 
         /// <summary>The TSA stand-in (StandIns.exe tsa PORT [USER:PASS]) on a free 127.0.0.1 port.</summary>

@@ -97,8 +97,8 @@ namespace LordeNix.Tests
             UpdateDialog dialog = new UpdateDialog(null);
             dialog.Show();
             Application.DoEvents();
-            UiDriver.Click(Modals.Find(dialog, "button_Check"));
-            Modals.WaitUntil(() => !Modals.Find(dialog, "progressBar_Checking").Visible || Modals.Find(dialog, "panel_Update").Visible || modals.Messages.Count > 0);
+            UiDriver.Click(UiDriver.Find(dialog, "button_Check"));
+            UiDriver.WaitUntil(() => !UiDriver.Find(dialog, "progressBar_Checking").Visible || UiDriver.Find(dialog, "panel_Update").Visible || modals.Messages.Count > 0);
             return dialog;
         }
 
@@ -113,16 +113,16 @@ namespace LordeNix.Tests
             {
                 UpdateDialog dialog = Check(modals);
                 Assert.Empty(modals.Messages);
-                Assert.True(Modals.Find(dialog, "panel_Update").Visible);
-                Assert.Equal(offered.ToString(), Modals.Find(dialog, "label_NewVersionNumber").Text);
+                Assert.True(UiDriver.Find(dialog, "panel_Update").Visible);
+                Assert.Equal(offered.ToString(), UiDriver.Find(dialog, "label_NewVersionNumber").Text);
                 Assert.True(Settings.Load().LastUpdateCheck > DateTime.Now.AddMinutes(-1));
 
                 // Update saves the file and ends the program with Application.Exit, which closes its windows.
-                UiDriver.Click(Modals.Find(dialog, "button_Update"));
-                Modals.WaitUntil(() => dialog.Updating || modals.Messages.Count > 0);
+                UiDriver.Click(UiDriver.Find(dialog, "button_Update"));
+                UiDriver.WaitUntil(() => dialog.Updating || modals.Messages.Count > 0);
                 Assert.Empty(modals.Messages);
                 Assert.True(dialog.Updating);
-                Modals.WaitUntil(() => dialog.IsDisposed || !dialog.Visible, 10);
+                UiDriver.WaitUntil(() => dialog.IsDisposed || !dialog.Visible, 10);
                 Assert.False(dialog.Visible);
             }
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(saved));
@@ -137,9 +137,9 @@ namespace LordeNix.Tests
             using (UpdateDialog dialog = Check(modals))
             {
                 Assert.Empty(modals.Messages);
-                Assert.False(Modals.Find(dialog, "panel_Update").Visible);
-                Assert.Equal(Properties.Resources.Text_NoUpdates, Modals.Find(dialog, "label_Checking").Text);
-                UiDriver.Click(Modals.Find(dialog, "button_Close"));
+                Assert.False(UiDriver.Find(dialog, "panel_Update").Visible);
+                Assert.Equal(Properties.Resources.Text_NoUpdates, UiDriver.Find(dialog, "label_Checking").Text);
+                UiDriver.Click(UiDriver.Find(dialog, "button_Close"));
             }
         }
 
@@ -150,11 +150,11 @@ namespace LordeNix.Tests
             using (Modals modals = new Modals())
             using (UpdateDialog dialog = Check(modals))
             {
-                Modals.WaitUntil(() => modals.Messages.Count > 0);
+                UiDriver.WaitUntil(() => modals.Messages.Count > 0);
                 Assert.StartsWith(Properties.Resources.Text_CheckUpdateError.Replace("{0}", ""), Assert.Single(modals.Messages));
-                Assert.True(Modals.Find(dialog, "panel_LastCheck").Visible);
+                Assert.True(UiDriver.Find(dialog, "panel_LastCheck").Visible);
                 Assert.Equal(last, Settings.Load().LastUpdateCheck);
-                UiDriver.Click(Modals.Find(dialog, "button_Close"));
+                UiDriver.Click(UiDriver.Find(dialog, "button_Close"));
             }
         }
 
@@ -179,8 +179,8 @@ namespace LordeNix.Tests
                 {
                     if (form is UpdateDialog)
                     {
-                        offered = Modals.Find(form, "panel_Update").Visible;
-                        UiDriver.Click(Modals.Find(form, "button_Close"));
+                        offered = UiDriver.Find(form, "panel_Update").Visible;
+                        UiDriver.Click(UiDriver.Find(form, "button_Close"));
                     }
                 };
                 closer.Tick += delegate

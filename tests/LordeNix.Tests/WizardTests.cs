@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography.X509Certificates;
-using System.Threading;
 using System.Windows.Forms;
-using Section = LordeNix.MainForm.Section;
 using LordeNix.Properties;
 using SPS.UI.WinForms.CertificateStore;
 using Xunit;
@@ -17,7 +13,7 @@ namespace LordeNix.Tests
     public class WizardTests : IDisposable
     {
         readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "wizards-" + Guid.NewGuid().ToString("N"))).FullName;
-        readonly MessageBoxes boxes = new MessageBoxes();
+        readonly Modals boxes = new Modals();
 
         public WizardTests()
         {
@@ -68,8 +64,8 @@ namespace LordeNix.Tests
                 {
                     ChooseOnPage(wizard);
                     UiDriver.Click(Next(wizard));
-                    WaitFor(() => PageName(wizard) != pages[i - 1]);
-                    Assert.True(pages[i] == PageName(wizard), PageName(wizard) + " instead of " + pages[i] + ": " + string.Join(" | ", boxes.Texts));
+                    UiDriver.WaitUntil(() => PageName(wizard) != pages[i - 1], 30);
+                    Assert.True(pages[i] == PageName(wizard), PageName(wizard) + " instead of " + pages[i] + ": " + string.Join(" | ", boxes.Messages));
                     if (i == 1)
                         Assert.Equal(files, ShownFiles(wizard));
                 }
@@ -79,7 +75,7 @@ namespace LordeNix.Tests
                     Assert.Equal(page, PageName(wizard));
                 }
                 Assert.False(Button(wizard, "PrevButton").Enabled && PageName(wizard) != "Greeting");
-                Assert.Empty(boxes.Texts);
+                Assert.Empty(boxes.Messages);
                 UiDriver.Click(Button(wizard, "FinishButton"));
                 Assert.False(wizard.Visible);
             }
@@ -173,11 +169,11 @@ namespace LordeNix.Tests
             string small = MakeFile("small.bin", 200 * 1024 - 1), big = MakeFile("big.bin", 200 * 1024);
 
             Assert.True(Program.AllowAddFile(small));
-            Assert.Empty(boxes.Texts);
+            Assert.Empty(boxes.Messages);
             Assert.False(Program.AllowAddFile(big));
-            Assert.Equal(new[] { string.Format(Resources.Text_FileAddNotAllowed, big) }, boxes.Texts);
+            Assert.Equal(new[] { string.Format(Resources.Text_FileAddNotAllowed, big) }, boxes.Messages);
             Assert.False(Program.AllowAddFile(Path.Combine(dir, "missing.bin")));
-            Assert.Single(boxes.Texts);
+            Assert.Single(boxes.Messages);
 
             // The files page of a wizard opened with both shows only the small one.
             using (Form wizard = OpenFromSwitch("-e", small, big))
@@ -185,7 +181,7 @@ namespace LordeNix.Tests
                 wizard.Show();
                 Application.DoEvents();
                 Assert.Equal(new[] { small }, ShownFiles(wizard));
-                Assert.Equal(2, boxes.Texts.Count);
+                Assert.Equal(2, boxes.Messages.Count);
             }
             SetGreeting("Encrypt", true);
         }
@@ -268,7 +264,7 @@ namespace LordeNix.Tests
             wizard.Show();
             UiDriver.Click(Next(wizard));
             UiDriver.Click(Next(wizard));
-            WaitFor(() => PageName(wizard).EndsWith("_Signs"));
+            UiDriver.WaitUntil(() => PageName(wizard).EndsWith("_Signs"), 30);
             Assert.EndsWith("_Signs", PageName(wizard));
             return wizard;
         }
@@ -300,9 +296,9 @@ namespace LordeNix.Tests
                     }
                     UiDriver.Click(Button(wizard, "FinishButton"));
                 };
-                UiDriver.Click(Find(main, "LeftPanel").Controls[section]);
+                UiDriver.Click(UiDriver.Find(main, "LeftPanel").Controls[section]);
                 timer.Start();
-                UiDriver.Click(Find(((Section)Find(main, "Section_" + section)).Items.Single(i => i.Name == item), "Label_Command"));
+                UiDriver.ClickItem(main, "Section_" + section, item);
                 timer.Stop();
                 Assert.True(opened);
                 if (failure != null)
@@ -358,11 +354,6 @@ namespace LordeNix.Tests
             }
         }
 
-        static Control Find(Control parent, string name)
-        {
-            return parent.Controls.Find(name, true).Single();
-        }
-
         static string[] ShownFiles(Form wizard)
         {
             return All<FilesGrid>(ActivePage(wizard)).SelectMany(g => g.FileEntries).Select(e => e.InputFile).OrderBy(f => f).ToArray();
@@ -400,7 +391,7 @@ namespace LordeNix.Tests
         {
             Control page = ActivePage(wizard);
             foreach (CertificatesGrid grid in All<CertificatesGrid>(page))
-                grid.Certificates = new X509Certificate2Collection(UserOne());
+                grid.Certificates = UiDriver.Certificates("Test User One");
             if (page.GetType().Name.EndsWith("_Signs"))
             {
                 DataGridView grid = All<DataGridView>(page).Single();
@@ -412,36 +403,7 @@ namespace LordeNix.Tests
             }
         }
 
-        static void WaitFor(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(30))
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         // ---- files ----
-
-        static string TestDir
-        {
-            get { return Path.Combine(Environment.GetEnvironmentVariable("HOME"), "lordenix-test"); }
-        }
-
-        static X509Certificate2 UserOne()
-        {
-            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
-            store.Open(OpenFlags.ReadOnly);
-            try
-            {
-                return store.Certificates.Find(X509FindType.FindBySubjectName, "Test User One", false)[0];
-            }
-            finally
-            {
-                store.Close();
-            }
-        }
 
         string MakeFile(string name, int size)
         {
@@ -453,45 +415,16 @@ namespace LordeNix.Tests
         /// <summary>A small input of the kind the wizard takes: plain, encrypted to Test User One, or signed by him (attached).</summary>
         string InputFile(string key, string name)
         {
-            string plain = MakeFile(name + ".txt", 100), user = Path.Combine(TestDir, "user1");
+            string plain = MakeFile(name + ".txt", 100), user = Path.Combine(UiDriver.TestDir, "user1");
             if (key == "-e" || key == "-s")
                 return plain;
             string output = Path.Combine(dir, name + (key == "-d" ? ".txt.enc" : ".txt.sig"));
             string command = key == "-d"
                 ? string.Format("cms -encrypt -aes256 -binary -in \"{0}\" -outform DER -out \"{1}\" \"{2}.pem\"", plain, output, user)
                 : string.Format("cms -sign -binary -nodetach -in \"{0}\" -signer \"{2}.pem\" -inkey \"{2}.key\" -outform DER -out \"{1}\"", plain, output, user);
-            using (Process openssl = Process.Start(new ProcessStartInfo("openssl", command) { UseShellExecute = false }))
-            {
-                openssl.WaitForExit();
-                Assert.Equal(0, openssl.ExitCode);
-            }
+            UiDriver.OpenSsl(command);
             File.Delete(plain);
             return output;
-        }
-
-        /// <summary>Closes every message box the program shows (a modal box would stop the test) and keeps its text.</summary>
-        sealed class MessageBoxes : IDisposable
-        {
-            readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            public readonly List<string> Texts = new List<string>();
-
-            public MessageBoxes()
-            {
-                timer.Tick += delegate
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    {
-                        Texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                        box.Close();
-                    }
-                };
-                timer.Start();
-            }
-
-            public void Dispose()
-            {
-                timer.Dispose();
-            }
         }
     }
 }
