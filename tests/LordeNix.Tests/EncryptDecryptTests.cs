@@ -79,6 +79,16 @@ namespace LordeNix.Tests
             return new Wizard<FileData_Encrypt>(Properties.Resources.WizardConfig_Encrypt, context, 1, true, Properties.Resources.fj_logo);
         }
 
+        /// <summary>Shows the encrypt wizard and steps from its files page to its certificates page.</summary>
+        static Encrypt_Certificates ShowCertificatesPage(Wizard<FileData_Encrypt> wizard)
+        {
+            wizard.Show();
+            Application.DoEvents();
+            WaitFor<Encrypt_Files, FileData_Encrypt>(wizard);
+            Next(wizard);
+            return WaitFor<Encrypt_Certificates, FileData_Encrypt>(wizard);
+        }
+
         /// <summary>The decrypt wizard as Program.Main starts it for "-d files".</summary>
         static Wizard<FileData_Decrypt> DecryptWizard(params string[] files)
         {
@@ -208,11 +218,7 @@ namespace LordeNix.Tests
             using (Wizard<FileData_Encrypt> wizard = EncryptWizard(WriteFile(dir, "a.txt", new byte[] { 1 })))
             using (Dialogs dialogs = new Dialogs())
             {
-                wizard.Show();
-                Application.DoEvents();
-                WaitFor<Encrypt_Files, FileData_Encrypt>(wizard);
-                Next(wizard);
-                Encrypt_Certificates page = WaitFor<Encrypt_Certificates, FileData_Encrypt>(wizard);
+                Encrypt_Certificates page = ShowCertificatesPage(wizard);
                 Next(wizard);
                 Application.DoEvents();
                 Assert.Same(page, wizard.Engine.ActivePage);
@@ -229,11 +235,7 @@ namespace LordeNix.Tests
             using (Wizard<FileData_Encrypt> wizard = EncryptWizard(WriteFile(dir, "a.txt", new byte[] { 1 })))
             using (Dialogs dialogs = new Dialogs())
             {
-                wizard.Show();
-                Application.DoEvents();
-                WaitFor<Encrypt_Files, FileData_Encrypt>(wizard);
-                Next(wizard);
-                Encrypt_Certificates page = WaitFor<Encrypt_Certificates, FileData_Encrypt>(wizard);
+                Encrypt_Certificates page = ShowCertificatesPage(wizard);
                 foreach (string file in new[] { user1, user1, junk })
                 {
                     dialogs.OpenFile = file;
@@ -262,11 +264,7 @@ namespace LordeNix.Tests
                     new X509Certificate2(Path.Combine(UiDriver.TestDir, "user1.cer")),
                     new X509Certificate2(Path.Combine(Environment.GetEnvironmentVariable("HOME"), ".lordenix-token", "token.cer"))
                 }));
-                wizard.Show();
-                Application.DoEvents();
-                WaitFor<Encrypt_Files, FileData_Encrypt>(wizard);
-                Next(wizard);
-                Encrypt_Certificates page = WaitFor<Encrypt_Certificates, FileData_Encrypt>(wizard);
+                Encrypt_Certificates page = ShowCertificatesPage(wizard);
                 Next(wizard);
                 Application.DoEvents();
                 Assert.Same(page, wizard.Engine.ActivePage);
