@@ -388,6 +388,8 @@ namespace LordeNix {
         private static void DoShowUpdateDialog(UpdateService.UpdateInfo UpdateInfo) {
             Update.UpdateDialog Dialog = new Update.UpdateDialog(UpdateInfo);
             Dialog.ShowDialog(m_MainForm);
+            if (Dialog.Updating)
+                Application.Exit();
         }
 
         /// <summary>

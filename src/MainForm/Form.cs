@@ -332,6 +332,8 @@ namespace LordeNix.MainForm
         {
             UpdateDialog UpdateDialog = new UpdateDialog(null);
             UpdateDialog.ShowDialog();
+            if (UpdateDialog.Updating)
+                Application.Exit();
         }
 
         //---------------------------------------------------------------------

@@ -259,8 +259,10 @@ namespace LordeNix.Update
 					}
 				}
 
+				// The callers end the program once this dialog is closed: under Mono, Application.Exit
+				// here would end only the dialog's message loop.
 				Updating = true;
-				Application.Exit();
+				Close();
 
 			}
 			catch (Exception Ex)

@@ -246,6 +246,7 @@ namespace LordeNix.Wizard
             | System.Windows.Forms.AnchorStyles.Right));
             this.certificatesGrid.DataGridView_BackgroundColor = System.Drawing.SystemColors.Window;
             this.certificatesGrid.DataGridView_DefaultCellStyle_BackColor = System.Drawing.SystemColors.Window;
+            this.certificatesGrid.dataGridView.ContextMenuStrip = this.contextMenuStrip;
             this.certificatesGrid.Filter = null;
             this.certificatesGrid.Location = new System.Drawing.Point(5, 5);
             this.certificatesGrid.MultiSelect = true;

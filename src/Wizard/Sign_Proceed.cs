@@ -330,7 +330,7 @@ namespace LordeNix.Wizard
         {
             // The PIN dialog must be shown on the UI thread, so the call is marshalled through
             // Invoke and blocks the worker until the user answers.
-            return (string)this.Invoke(new CryptoRoutines.EnterPinDelegate(delegate(string s, bool r)
+            string pin = (string)this.Invoke(new CryptoRoutines.EnterPinDelegate(delegate(string s, bool r)
             {
                 EnterPin f = new EnterPin(s, r);
                 if (f.ShowDialog(this) == DialogResult.OK)
@@ -339,11 +339,15 @@ namespace LordeNix.Wizard
                 }
                 else
                 {
-                    // Thrown through Invoke back to the worker, where Sign's caller treats it as a
-                    // skip of the current file.
-                    throw new OperationCanceledException();
+                    // Cancel answers null; the worker then throws, since Mono's Invoke hands an
+                    // exception thrown here back wrapped in TargetInvocationException.
+                    return null;
                 }
             }), serial, repeat);
+            if (pin == null)
+                // Sign's caller treats it as a skip of the current file.
+                throw new OperationCanceledException();
+            return pin;
         }
 
 	}

@@ -501,9 +501,9 @@ namespace LordeNix.Wizard
             }
             else if ( signatureStatus.Status == CryptoRoutines.Status.OK )
             {
-                // If the signature is OK but the certificate status is not OK, this branch falls
-                // through and state stays 2.
-                if ( signatureStatus.Certificate == null || signatureStatus.CertificateStatus == CryptoRoutines.Status.OK )
+                // An absent or unchecked certificate gives 1; a failed certificate check leaves
+                // state at 2.
+                if ( signatureStatus.Certificate == null || signatureStatus.CertificateStatus == CryptoRoutines.Status.None )
                 {
                     state = 1;
 

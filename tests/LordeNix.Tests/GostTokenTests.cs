@@ -61,8 +61,8 @@ namespace LordeNix.Tests
         }
 
         // Signs files in the Sign wizard with the token certificate; pins[i] answers the i-th PIN prompt (null cancels it).
-        // Returns whether each prompt said the previous PIN was wrong.
-        static List<bool> SignWithToken(string[] files, bool detached, params string[] pins)
+        // Returns whether each prompt said the previous PIN was wrong; states gets each file's result.
+        static List<bool> SignWithToken(string[] files, bool detached, out ProceedState[] states, params string[] pins)
         {
             List<bool> repeats = new List<bool>();
             using (Wizard<FileData_Sign> wizard = SignWizard(files))
@@ -86,6 +86,7 @@ namespace LordeNix.Tests
                     UiDriver.Click(wizard.NextButton);
                     UiDriver.WaitFor(() => wizard.Engine.ActivePage is Sign_Results);
                 }
+                states = wizard.Engine.Context.Tasks.Select(t => t.Result.State).ToArray();
             }
             return repeats;
         }
@@ -96,7 +97,7 @@ namespace LordeNix.Tests
         public void SignWizard_TokenMode_AsksThePinAgainAfterAWrongOne_AndVerifyShowsTheSignaturesValid(bool detached)
         {
             string[] files = MakeFiles(Path.Combine(Path.GetTempPath(), "gost-sign-" + Guid.NewGuid()), 2);
-            Assert.Equal(new[] { false, true, false }, SignWithToken(files, detached, "0000", "1234", "1234"));
+            Assert.Equal(new[] { false, true, false }, SignWithToken(files, detached, out _, "0000", "1234", "1234"));
             // Verifying an attached signature writes its content back to the original's name.
             if (!detached)
                 foreach (string file in files)
@@ -132,7 +133,8 @@ namespace LordeNix.Tests
         public void SignWizard_TokenMode_CancellingThePin_SkipsThatFileOnly_AndLeavesNoSignature()
         {
             string[] files = MakeFiles(Path.Combine(Path.GetTempPath(), "gost-cancel-" + Guid.NewGuid()), 2);
-            Assert.Equal(new[] { false, false }, SignWithToken(files, false, null, "1234"));
+            Assert.Equal(new[] { false, false }, SignWithToken(files, false, out ProceedState[] states, null, "1234"));
+            Assert.Equal(new[] { ProceedState.Abort, ProceedState.OK }, states);
             Assert.False(File.Exists(files[0] + ".sig"));
             Assert.True(File.Exists(files[1] + ".sig"));
         }

@@ -75,7 +75,7 @@ namespace LordeNix.Tests
             WizardContext<FileData_Verify> context = new WizardContext<FileData_Verify>();
             foreach (string file in Files)
                 context.Tasks.Add(new FileData_Verify(Guid.NewGuid(), file, 0, "", CryptoRoutines.IsDetached(file), false));
-            FileData_Verify.Initialize(true);
+            FileData_Verify.Initialize(Settings.Load().CheckCertificatesVerify);
             Wizard<FileData_Verify> wizard = new Wizard<FileData_Verify>(Properties.Resources.WizardConfig_Verify, context, 1, true, Properties.Resources.fj_logo);
             wizard.Show();
             Application.DoEvents();
@@ -165,6 +165,25 @@ namespace LordeNix.Tests
                 UiDriver.Click(wizard.NextButton);
                 DataGridView results = UiDriver.Find<DataGridView>(Assert.IsType<Verify_Results>(wizard.Engine.ActivePage), "dataGridView");
                 Assert.Equal(Properties.Resources.Text_Error, results.Rows[0].Cells["Column_Result"].Value);
+            }
+        }
+
+        [Fact]
+        public void VerifyResults_ValidSignaturesWithUncheckedCertificates_AreNotErrors_AndSucceedAfterCheckAll()
+        {
+            string[] files = { NewFile("one.txt", "one"), NewFile("two.txt", "two") };
+            Sign(files, UiDriver.Certificates("Test User One"), true, false).Dispose();
+            using (Wizard<FileData_Verify> wizard = OpenVerify(files.Select(f => f + ".sig").ToArray()))
+            {
+                Verify(wizard);
+                foreach (string expected in new[] { "Сертификат не проверен", Properties.Resources.Text_Success })
+                {
+                    UiDriver.Click(wizard.NextButton);
+                    DataGridView results = UiDriver.Find<DataGridView>(Assert.IsType<Verify_Results>(wizard.Engine.ActivePage), "dataGridView");
+                    Assert.All(results.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(expected, r.Cells["Column_Result"].Value));
+                    UiDriver.Click(wizard.PrevButton);
+                    UiDriver.Click(UiDriver.Find(Assert.IsType<Verify_Certificates>(wizard.Engine.ActivePage), "button_CheckAll"));
+                }
             }
         }
 

@@ -117,7 +117,7 @@ namespace LordeNix.Tests
                 Assert.Equal(offered.ToString(), UiDriver.Find(dialog, "label_NewVersionNumber").Text);
                 Assert.True(Settings.Load().LastUpdateCheck > DateTime.Now.AddMinutes(-1));
 
-                // Update saves the file and ends the program with Application.Exit, which closes its windows.
+                // Update saves the file and closes the dialog with Updating set; its caller then ends the program.
                 UiDriver.Click(UiDriver.Find(dialog, "button_Update"));
                 UiDriver.WaitUntil(() => dialog.Updating || modals.Messages.Count > 0);
                 Assert.Empty(modals.Messages);
@@ -158,10 +158,11 @@ namespace LordeNix.Tests
             }
         }
 
-        /// <summary>Runs Program.Main without arguments (the main window) with the given schedule and last check; the
-        /// main window is closed once an update dialog has come and gone, or after Wait seconds. Returns whether the dialog
-        /// came and the LastUpdateCheck read back after the program closed.</summary>
-        static Tuple<bool, DateTime> Start(Settings.AutoUpdateMode mode, DateTime lastCheck, int wait)
+        /// <summary>Runs Program.Main without arguments (the main window) with the given schedule and last check. An
+        /// update dialog is answered with the named button, after its Check when opened from Help › Update (fromHelp);
+        /// the program is ended once a dialog answered with Close has gone, or after Wait seconds. Returns whether an
+        /// update was offered and the LastUpdateCheck read back after the program ended.</summary>
+        static Tuple<bool, DateTime> Start(Settings.AutoUpdateMode mode, DateTime lastCheck, int wait, string button = "button_Close", bool fromHelp = false)
         {
             Settings settings = Settings.Load();
             settings.AutoUpdate = mode;
@@ -169,7 +170,7 @@ namespace LordeNix.Tests
             Settings.Save();
             Modals.Restart();
 
-            bool offered = false;
+            bool offered = false, asked = false;
             DateTime started = DateTime.Now;
             using (new StandIn(new Version(Current.Major + 1, 0, 0, 0), UpdateFile(10)))
             using (Modals modals = new Modals())
@@ -179,20 +180,43 @@ namespace LordeNix.Tests
                 {
                     if (form is UpdateDialog)
                     {
+                        if (fromHelp)
+                        {
+                            UiDriver.Click(UiDriver.Find(form, "button_Check"));
+                            UiDriver.WaitUntil(() => UiDriver.Find(form, "panel_Update").Visible, 10);
+                        }
                         offered = UiDriver.Find(form, "panel_Update").Visible;
-                        UiDriver.Click(UiDriver.Find(form, "button_Close"));
+                        UiDriver.Click(UiDriver.Find(form, button));
                     }
                 };
                 closer.Tick += delegate
                 {
                     Form main = Application.OpenForms.OfType<LordeNix.MainForm.Form>().FirstOrDefault();
-                    if (main != null && !Application.OpenForms.OfType<UpdateDialog>().Any() && (offered || DateTime.Now > started.AddSeconds(wait)))
+                    if (fromHelp && main != null && !asked)
+                    {
+                        asked = true;
+                        // Help › Update's handler, as a click dispatched by the main loop runs it (UiDriver.Click's DoEvents
+                        // would take the loop's quit message).
+                        main.BeginInvoke((Action)(() => typeof(LordeNix.MainForm.Form).GetMethod("Update_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(main, new object[] { main, EventArgs.Empty })));
+                    }
+                    else if (main != null && !Application.OpenForms.OfType<UpdateDialog>().Any() && ((offered && button == "button_Close") || DateTime.Now > started.AddSeconds(wait)))
                         main.Close();
                 };
                 closer.Start();
                 typeof(Program).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { new string[0] });
             }
             return Tuple.Create(offered, Modals.Restart().LastUpdateCheck);
+        }
+
+        [Theory]
+        [InlineData(Settings.AutoUpdateMode.EveryDay, false)]
+        [InlineData(Settings.AutoUpdateMode.Off, true)]
+        public void Update_FromTheDialogAtStartOrFromHelp_EndsTheProgramByItself(Settings.AutoUpdateMode mode, bool fromHelp)
+        {
+            DateTime before = DateTime.Now;
+            Assert.True(Start(mode, before.AddDays(-2), 30, "button_Update", fromHelp).Item1);
+            Assert.True(DateTime.Now < before.AddSeconds(30), "the program did not end after the update");
         }
 
         [Fact]

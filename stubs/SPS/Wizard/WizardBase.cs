@@ -148,9 +148,13 @@ namespace SPS.UI.WinForms.Wizard
             }
         }
 
-        /// <summary>Puts the page in the page area (handle created) and updates the header and step list.</summary>
+        /// <summary>Puts the page in the page area (handle created), growing the window until the page fits at its
+        /// own (scaled) size, and updates the header and step list.</summary>
         internal void ShowPage(PageInfo info, WizardPageBase<TContext> page)
         {
+            PerformLayout();
+            Size room = panel_Page.DisplayRectangle.Size;
+            ClientSize += new Size(Math.Max(0, page.Width - room.Width), Math.Max(0, page.Height - room.Height));
             page.Dock = DockStyle.Fill;
             panel_Page.Controls.Add(page);
             if (!page.IsHandleCreated)

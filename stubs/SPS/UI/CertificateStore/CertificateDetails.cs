@@ -1,4 +1,4 @@
-// Stand-in for X509Certificate2UI.DisplayCertificate, which throws NotImplementedException on Mono: a read-only details form.
+// Stand-in for X509Certificate2UI.DisplayCertificate, which throws NotImplementedException on Mono: a read-only details form with an OK button (Enter and Escape close it too).
 using System;
 using System.Drawing;
 using System.Security.Cryptography.X509Certificates;
@@ -51,6 +51,14 @@ namespace SPS.UI.WinForms.CertificateStore
                 form.ShowInTaskbar = false;
                 form.MinimizeBox = false;
                 form.Controls.Add(box);
+
+                Button close = new Button();
+                close.Text = "OK";
+                close.DialogResult = DialogResult.OK;
+                close.Dock = DockStyle.Bottom;
+                form.AcceptButton = close;
+                form.CancelButton = close;
+                form.Controls.Add(close);
 
                 Control parent = Control.FromHandle(hwndParent);
                 if (parent == null)
