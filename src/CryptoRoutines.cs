@@ -77,12 +77,14 @@ namespace LordeNix
             List<X509IssuerSerial> IssuerSerials = null;
             try
             {
-                var fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
-                var base64Stream = new Base64BinaryStream(fileStream, Base64BinaryStream.ConvertType.ToBinary);
-                // Returns null if reading fails; the error is shown to the user and not rethrown.
-                IssuerSerials = CMS.GetRecipients(base64Stream);
-                base64Stream.Close();
-                fileStream.Close();
+                using (var fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read))
+                {
+                    var base64Stream = new Base64BinaryStream(fileStream, Base64BinaryStream.ConvertType.ToBinary);
+                    // Returns null if reading fails; the error is shown to the user and not rethrown.
+                    IssuerSerials = CMS.GetRecipients(base64Stream);
+                    base64Stream.Close();
+                    fileStream.Close();
+                }
             }
             catch (Exception Error)
             {
@@ -1072,6 +1074,7 @@ namespace LordeNix
             m_Proceeded = 0;
 
             HCRYPTMSG HCRYPTMSG;
+            Stream TempInputStream = null;
             List<X509IssuerSerial> IssuerSerials;
             X509Certificate2Collection CoSignCertificates;
             List<CMS.Signature> Signatures;
@@ -1108,11 +1111,12 @@ namespace LordeNix
                 {
                     // With embedded content, the content is copied into a temporary file together
                     // with the new header, and that file becomes the input for the reopen.
-                    Base64BinaryStream base64Stream = new Base64BinaryStream(new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite),
-                        Base64BinaryStream.ConvertType.ToBinary);
+                    // The temporary file is deleted when it is closed at the end.
+                    Base64BinaryStream base64Stream = new Base64BinaryStream(new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite,
+                        FileShare.None, 4096, FileOptions.DeleteOnClose), Base64BinaryStream.ConvertType.ToBinary);
                     InputStream.Seek(0, SeekOrigin.Begin);
                     AttachSignedData(NewOriginalMessage, InputStream, base64Stream, ProgressNotifier);
-                    InputStream = base64Stream;
+                    InputStream = TempInputStream = base64Stream;
                 }
                 InputStream.Seek(0, SeekOrigin.Begin);
 
@@ -1194,6 +1198,8 @@ namespace LordeNix
             else
                 OutputStream.Write(CMSMessage, 0, CMSMessage.Length);
             OutputStream.Flush();
+            if (TempInputStream != null)
+                TempInputStream.Close();
 
             Settings.Trace(string.Format("[{0}] < [{1}] - ", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), MethodInfo.GetCurrentMethod().ToString()));
         }
@@ -1283,7 +1289,7 @@ namespace LordeNix
                 }
             }
             else
-                CMSMessage = CMS.CoSign(HCRYPTMSG, Signatures, AnnexCertificates);
+                CMSMessage = CMS.CoSignCAdES(HCRYPTMSG, Signatures, AnnexCertificates);
             if (SourceStream == null)
             {
                 InputStream.Seek(0, SeekOrigin.Begin);

@@ -74,7 +74,8 @@ namespace LordeNix
 
         /// <summary>
         /// With CloseInnerStream false the wrapped stream stays open for the caller. The hash
-        /// objects are disposed either way, so results must be taken before closing.
+        /// objects are disposed either way (once, so a second close passes them by), so results
+        /// must be taken before closing.
         /// </summary>
         public void Close(bool CloseInnerStream)
         {
@@ -84,6 +85,7 @@ namespace LordeNix
             if (m_CertificateHashArray != null)
                 foreach (CertificateHash CertificateHash in m_CertificateHashArray)
                     CertificateHash.Dispose();
+            m_CertificateHashArray = null;
         }
 
         public override void Flush()
@@ -94,12 +96,16 @@ namespace LordeNix
         public override int Read(byte[] Buffer, int Offset, int Count)
         {
             Int32 BytesRead = m_Stream.Read(Buffer, Offset, Count);
-            // Only the bytes actually read are hashed, and each certificate's hash gets the same
-            // bytes in the same order. Seeking does not reset the hashes, so bytes read again are
-            // added again.
+            // Only the bytes actually read (from Offset on) are hashed, and each certificate's hash
+            // gets the same bytes in the same order. Seeking does not reset the hashes, so bytes
+            // read again are added again.
             if (this.ComputeHash && m_CertificateHashArray != null && BytesRead > 0)
+            {
+                byte[] Data = new byte[BytesRead];
+                Array.Copy(Buffer, Offset, Data, 0, BytesRead);
                 foreach (CertificateHash CertificateHash in m_CertificateHashArray)
-                    SystemRoutines.ThrowIfFailed(CertificateHash.CCryptUniHash.AddData(Buffer, (UInt32)BytesRead, 0));
+                    SystemRoutines.ThrowIfFailed(CertificateHash.CCryptUniHash.AddData(Data, (UInt32)BytesRead, 0));
+            }
             return BytesRead;
         }
 
@@ -120,6 +126,8 @@ namespace LordeNix
 
         public void ResetHash(X509Certificate2Collection Certificates)
         {
+            // The earlier hashes are disposed; the wrapped stream stays open.
+            Close(false);
             if (Certificates != null && Certificates.Count > 0)
             {
                 // One hash per certificate, at the same index as in the collection.
@@ -152,13 +160,24 @@ namespace LordeNix
                 string CryptAlgOID = SPS.Crypto.CMS.GetCryptAlgOID(Certificate, 1);
                 // создаем крипто-провайдер
                 m_CCryptProv = new SPS.Crypto.CCryptProv();
-                UInt32 KeySpec;
-                SystemRoutines.ThrowIfFailed(m_CCryptProv.Initialize(m_Certificate, 0, out KeySpec));
-                // создаем объект для хэширования
-                m_CCryptUniHash = new SPS.Crypto.CCryptUniHash();
-                // The hash is created on the provider initialised just above, with the algorithm
-                // OID taken from the certificate, so the provider must be set up first.
-                SystemRoutines.ThrowIfFailed(m_CCryptUniHash.Initialize(m_CCryptProv, CryptAlgOID));
+                try
+                {
+                    UInt32 KeySpec;
+                    SystemRoutines.ThrowIfFailed(m_CCryptProv.Initialize(m_Certificate, 0, out KeySpec));
+                    // создаем объект для хэширования
+                    m_CCryptUniHash = new SPS.Crypto.CCryptUniHash();
+                    // The hash is created on the provider initialised just above, with the algorithm
+                    // OID taken from the certificate, so the provider must be set up first.
+                    SystemRoutines.ThrowIfFailed(m_CCryptUniHash.Initialize(m_CCryptProv, CryptAlgOID));
+                }
+                catch
+                {
+                    // The caller never gets this object, so what was made is released here.
+                    if (m_CCryptUniHash != null)
+                        m_CCryptUniHash.Dispose();
+                    m_CCryptProv.Dispose();
+                    throw;
+                }
             }
 
             public void Dispose()

@@ -65,6 +65,11 @@ namespace LordeNix
 
         System.Collections.Generic.List< byte > m_buffer = new System.Collections.Generic.List< byte >( 2 );
         bool LastOperationIsRead;
+        /// <summary>
+        /// Set when the stream is closed: only then does Flush pad and write a partial Base64
+        /// group, since later writes could not continue after the padding.
+        /// </summary>
+        bool m_Closing;
 
         //-----------------------------------------------------------------------------------------
         //  ctors
@@ -107,7 +112,7 @@ namespace LordeNix
 
             // Flush runs before the inner stream is closed, so a trailing partial Base64 group is
             // still written.
-            if ( m_Stream != null ) { Flush(); m_Stream.Close(); m_Stream = null; }
+            if ( m_Stream != null ) { m_Closing = true; Flush(); m_Stream.Close(); m_Stream = null; }
 
         }
 
@@ -153,14 +158,15 @@ namespace LordeNix
             }
             else
             {
+                m_Closing = true;
                 Flush();
             }
         }
         public override void Flush()
         {
             // Pending bytes exist only after a Write; after a Read, m_buffer holds decoded bytes
-            // that must not be written out.
-            if ( !LastOperationIsRead ) 
+            // that must not be written out. Before closing they stay pending for the next Write.
+            if ( !LastOperationIsRead && m_Closing ) 
             {
                 if ( m_buffer.Count > 0 )
                 {
@@ -499,7 +505,7 @@ namespace LordeNix
 
                 toBase64Transform.Clear();
 
-                // A partial group of 1 or 2 bytes is kept until more data arrives or Flush pads
+                // A partial group of 1 or 2 bytes is kept until more data arrives or closing pads
                 // it.
                 for ( int i = 0; i < il; i ++ )
                 {

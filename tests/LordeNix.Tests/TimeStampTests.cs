@@ -163,6 +163,27 @@ namespace LordeNix.Tests
         #region Rules and error paths
 
         [Fact]
+        public void CoSign_WithCAdES_GivesTheCountersignatureItsStamp()
+        {
+            string uri = StartTsa(null), signed = SignFile(page => { }), output = signed + ".cosigned";
+            HCRYPTMSG message;
+            List<System.Security.Cryptography.Xml.X509IssuerSerial> issuerSerials;
+            System.Security.Cryptography.X509Certificates.X509Certificate2Collection certificates;
+            List<CMS.Signature> signatures;
+            SortedDictionary<CMS.Signature, CryptoRoutines.SignatureStatus> status;
+            using (Stream input = new FileStream(signed, FileMode.Open, FileAccess.Read))
+            using (Stream result = new FileStream(output, FileMode.Create, FileAccess.Write))
+            {
+                CryptoRoutines.OpenSignedMessage(input, null, null, out message, out issuerSerials, out certificates, out signatures, out status, null);
+                input.Seek(0, SeekOrigin.Begin);
+                CryptoRoutines.CoSign(input, result, null, message, certificates, UiDriver.Certificates("Test User Two"), System.Security.Cryptography.X509Certificates.X509IncludeOption.EndCertOnly,
+                    signatures, new List<CMS.Signature> { signatures[0] }, null, null, new ConnectionSettings(uri), null);
+            }
+            SignerInformation counter = SingleSigner(output).GetCounterSignatures().GetSigners().Cast<SignerInformation>().Single();
+            OpensslVerify(Tokens(counter, CAdESStampOid).Single(), "-data", Write("value.bin", counter.GetSignature()));
+        }
+
+        [Fact]
         public void Sign_WithTheTsaStopped_ReportsTheConnectionErrorOnTheResultsPage()
         {
             AddTsa("TSA One", null);

@@ -43,6 +43,7 @@ namespace SPS.Crypto
             public X509Certificate2Collection Annex;    // certificates to add
             public List<Signature> Delete;              // signers and countersigners to remove
             public uint UpdateKind;                     // time stamp kind whose placeholders get their tokens
+            public bool CAdES;                          // pending CAdES stamps are fetched (the *CAdES routines and signing)
         }
 
         public static bool IsDetached(Stream Message)
@@ -175,7 +176,7 @@ namespace SPS.Crypto
         public static byte[] AddSignCAdES(HCRYPTMSG HCRYPTMSG, List<Signature> Signatures, X509Certificate2Collection AnnexCertificates)
         {
             Trace("AddSignCAdES");
-            return Rebuild(HCRYPTMSG.Message, Signatures, new BuildContext { Digests = HCRYPTMSG.Digests, Annex = AnnexCertificates });
+            return Rebuild(HCRYPTMSG.Message, Signatures, new BuildContext { Digests = HCRYPTMSG.Digests, Annex = AnnexCertificates, CAdES = true });
         }
 
         // Adds the new countersignatures found in the tree below the message's signers.
@@ -183,6 +184,12 @@ namespace SPS.Crypto
         {
             Trace("CoSign");
             return Rebuild(HCRYPTMSG.Message, Signatures, new BuildContext { Digests = HCRYPTMSG.Digests, Annex = AnnexCertificates });
+        }
+
+        public static byte[] CoSignCAdES(HCRYPTMSG HCRYPTMSG, List<Signature> Signatures, X509Certificate2Collection AnnexCertificates)
+        {
+            Trace("CoSignCAdES");
+            return Rebuild(HCRYPTMSG.Message, Signatures, new BuildContext { Digests = HCRYPTMSG.Digests, Annex = AnnexCertificates, CAdES = true });
         }
 
         // Removes the signers and countersigners in DeleteSignatures (nodes of the tree Signatures).
@@ -395,7 +402,7 @@ namespace SPS.Crypto
             }
             ReadContent(Content, digests.Values, Notifier, sink);
 
-            BuildContext context = new BuildContext { ContentType = CmsObjectIdentifiers.Data, Digests = new Dictionary<string, byte[]>(), Annex = Annex };
+            BuildContext context = new BuildContext { ContentType = CmsObjectIdentifiers.Data, Digests = new Dictionary<string, byte[]>(), Annex = Annex, CAdES = true };
             foreach (KeyValuePair<string, IDigest> digest in digests)
                 context.Digests.Add(digest.Key, DigestUtilities.DoFinal(digest.Value));
             Asn1Sequence signedData = Rebuild(empty, Signatures, context);
@@ -558,7 +565,7 @@ namespace SPS.Crypto
                     unsigned.Add(new Attribute(CmsAttributes.CounterSignature, new DerSet(NewSignerInfo(child, Context))));
                     continue;
                 }
-                if (timeStamp.EncodedTimeStamp == null && timeStamp.Tag is CAdES_Settings)
+                if (Context.CAdES && timeStamp.EncodedTimeStamp == null && timeStamp.Tag is CAdES_Settings)
                     timeStamp.EncodedTimeStamp = GetCAdESTimeStamp((CAdES_Settings)timeStamp.Tag, digestOid, DigestUtilities.CalculateDigest(digestOid, Node.EncryptedHash));
                 Asn1Encodable value = timeStamp.EncodedTimeStamp == null ? (Asn1Encodable)DerNull.Instance : Asn1Object.FromByteArray(timeStamp.EncodedTimeStamp);
                 unsigned.Add(new Attribute(StampAttributes[timeStamp.Kind], new DerSet(value)));
