@@ -165,7 +165,7 @@ namespace LordeNix
 		[Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
 		public bool ConfirmOverwriteOutputFile { get; set; } = true;
 
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		[Browsable(true), EditorBrowsable(EditorBrowsableState.Always)]
 		public bool OutputFileNotExistsError { get; set; } = false;
 
@@ -515,14 +515,15 @@ namespace LordeNix
 
 		private void DoCellValidated(object sender, DataGridViewCellEventArgs e)
 		{
-			// Runs after the edit has passed DoCellValidating. The output is then recomputed by
-			// GetOutputFile, so the text the user typed is replaced with what the host returns for
+			// Runs after the edit has passed DoCellValidating. A name the user typed is kept; an
+			// empty cell, or one left at the input's folder, gets what GetOutputFile returns for
 			// this row.
 			if (e.ColumnIndex == Column_OutputFile.Index && !Column_OutputFile.ReadOnly)
 			{
 				DataGridViewRow CurrentRow = Rows[e.RowIndex];
 				string InputFile = GetRowsInputFile(CurrentRow);
-				CellText NewOutputFile = GetOutputFile(InputFile, false, CurrentRow);
+				string TypedOutputFile = CurrentRow.Cells["Column_OutputFile"].EditedFormattedValue as string;
+				CellText NewOutputFile = string.IsNullOrEmpty(TypedOutputFile) || TypedOutputFile == FileRoutines.GetFilePath(InputFile) ? GetOutputFile(InputFile, false, CurrentRow) : new CellText(false, TypedOutputFile);
 				CurrentRow.Cells["Column_OutputFile"].Value = NewOutputFile.Text;
 				CurrentRow.Cells["Column_OutputFile"].Tag = NewOutputFile;
 				if (NewOutputFile.Error)
@@ -651,6 +652,7 @@ namespace LordeNix
 					if (InputFileEqualOutputFileError && FileDialog.FileName == InputFile)
 					{
 						MessageBox.Show(string.Format(Properties.Resources.FilesGrid_OutputFileEqualsInputFile), Properties.Resources.Text_Error, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+						FileDialog.Dispose();
 						return;
 					}
 					// Updates the CellText held in the cell's Tag in place, so FileEntry objects
@@ -662,6 +664,7 @@ namespace LordeNix
 					CurrentRow.Cells["Column_OutputFile"].Style.SelectionForeColor = RowsDefaultCellStyle.SelectionForeColor;
 					DoOutputFileChangedEvent(new FileEntry(CurrentRow));
 				}
+				FileDialog.Dispose();
 			}
 		}
 
@@ -701,7 +704,6 @@ namespace LordeNix
 			{
 				try
 				{
-					// The catch skips ResumeLayout, so a failed drop leaves layout suspended.
 					SuspendLayout();
 					int NewEntryRowIndex;
 					string[] Files = (string[])e.Data.GetData(DataFormats.FileDrop);
@@ -718,6 +720,7 @@ namespace LordeNix
 				}
 				catch(Exception ex)
 				{
+					ResumeLayout();
 					MessageBox.Show(string.Format(Properties.Resources.ChooseFiles_DragDropError, ex.Message), Properties.Resources.Text_Error, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Stop);
 				}
 			}

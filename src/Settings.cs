@@ -482,6 +482,7 @@ namespace LordeNix
                 Services = RegistryKey.OpenSubKey(Properties.Resources.TSA);
                 // The whole TSA tree is removed and rebuilt, so services deleted from the
                 // dictionary leave no subkeys behind.
+                if (Services != null) Services.Close();
                 if (Services != null) RegistryKey.DeleteSubKeyTree(Properties.Resources.TSA);
             
                 Services = RegistryKey.CreateSubKey(Properties.Resources.TSA);

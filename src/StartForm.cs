@@ -102,7 +102,7 @@ namespace LordeNix
 
             pen.Dispose();
 
-            e.Dispose();
+            brush.Dispose();
         }
 
         private void StartForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -122,6 +122,7 @@ namespace LordeNix
         {
             UpdateDialog dialog = new UpdateDialog(null);
             dialog.ShowDialog();
+            dialog.Dispose();
         }
 
         private void Close_Click(object sender, EventArgs e)
@@ -155,6 +156,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Расшифрование
@@ -178,6 +180,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Подпись
@@ -202,6 +205,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Проверка подписи
@@ -226,6 +230,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Добавление подписи
@@ -250,6 +255,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Заверение подписи
@@ -274,6 +280,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         // Удаление подписи
@@ -298,6 +305,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
 
         private void button_CAdES_Click(object sender, EventArgs e)
@@ -337,6 +345,7 @@ namespace LordeNix
                 Properties.Resources.fj_logo);
 
             wizard.ShowDialog();
+            wizard.Dispose();
         }
     }
 }

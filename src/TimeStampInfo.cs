@@ -30,9 +30,8 @@ namespace LordeNix
 			}
 			this.TimeStamp = TimeStamp;
 			textBox_Service_TSAName.Text = TimeStamp.TSAName;
-			// TSACertificate must be non-null here, or construction throws before the dialog can
-			// show.
-			linkLabel_Service_TSACertificate.Text = Helper.GetNameComponent(TimeStamp.TSACertificate.Subject, "CN");
+			// A stamp without a TSA certificate leaves the link empty; the click handler then does nothing.
+			linkLabel_Service_TSACertificate.Text = TimeStamp.TSACertificate != null ? Helper.GetNameComponent(TimeStamp.TSACertificate.Subject, "CN") : "";
 			textBox_TimeStamp_SerialNumber.Text = TimeStamp.SerialNumber;
 			// Day-first order with a 24-hour clock.
 			textBox_TimeStamp_Time.Text = TimeStamp.Time.ToString("dd.MM.yyyy HH:mm:ss");
@@ -43,8 +42,8 @@ namespace LordeNix
 
 		public static DialogResult Show(IWin32Window Owner, TimeStamp TimeStamp)
 		{
-			TimeStampInfo form = new TimeStampInfo(TimeStamp);
-			return form.ShowDialog(Owner);
+			using (TimeStampInfo form = new TimeStampInfo(TimeStamp))
+				return form.ShowDialog(Owner);
 		}
 
 		private void linkLabel_Service_TSACertificate_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

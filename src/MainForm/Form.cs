@@ -199,6 +199,7 @@ namespace LordeNix.MainForm
             // and the other members written this way have to stay fields. The values reach
             // Settings.Save only if Settings.Load returns the same instance on every call.
             FileData_Encrypt.Save(out Settings.Load().Base64Encrypt);
+            NewWizard.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -212,6 +213,7 @@ namespace LordeNix.MainForm
                                                      false,
                                                      Properties.Resources.fj_logo);
             NewWizard.ShowDialog();
+            NewWizard.Dispose();
         }
 
         #endregion
@@ -235,6 +237,7 @@ namespace LordeNix.MainForm
             // Same write-back as in Encrypt_Click, here for Base64Sign and AttachedSign.
             FileData_Sign.Save(out Settings.Load().Base64Sign,
                                out Settings.Load().AttachedSign);
+            NewWizard.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -252,6 +255,7 @@ namespace LordeNix.MainForm
             NewWizard.ShowDialog();
 
             FileData_Verify.Save(out Settings.Load().CheckCertificatesVerify);
+            NewWizard.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -270,6 +274,7 @@ namespace LordeNix.MainForm
             // DefaultCertificatesAddSign is only read. Base64AddSign is the only value written
             // back.
             FileData_AddSign.Save(out Settings.Load().Base64AddSign);
+            NewWizard.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -290,6 +295,7 @@ namespace LordeNix.MainForm
             // DefaultCertificatesCoSign is only read.
             FileData_CoSign.Save(out Settings.Load().Base64CoSign,
                                  out Settings.Load().CheckCertificatesCoSign);
+            NewWizard.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -308,6 +314,7 @@ namespace LordeNix.MainForm
             // Both delete-sign values are written back, under the same rules as in Encrypt_Click.
             FileData_DeleteSign.Save(out Settings.Load().Base64DeleteSign,
                                      out Settings.Load().CheckCertificatesDeleteSign);
+            NewWizard.Dispose();
         }
 
         #endregion
@@ -319,6 +326,7 @@ namespace LordeNix.MainForm
         {
             About NewAbout = new About();
             NewAbout.ShowDialog();
+            NewAbout.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -334,6 +342,7 @@ namespace LordeNix.MainForm
             UpdateDialog.ShowDialog();
             if (UpdateDialog.Updating)
                 Application.Exit();
+            UpdateDialog.Dispose();
         }
 
         //---------------------------------------------------------------------
@@ -341,6 +350,7 @@ namespace LordeNix.MainForm
         {
             SettingsForm SettingsForm = new SettingsForm();
             SettingsForm.ShowDialog();
+            SettingsForm.Dispose();
         }
 
         #endregion

@@ -81,6 +81,8 @@ namespace LordeNix.MainForm
                 // the hand cursor.
                 Cursor.Current = (Color.ToArgb() == System.Drawing.Color.Black.ToArgb()) ? Cursors.Hand : m_Cursor;
             }
+
+            Mask.Dispose();
         }
     }
 }

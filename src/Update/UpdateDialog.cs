@@ -267,6 +267,8 @@ namespace LordeNix.Update
 			}
 			catch (Exception Ex)
 			{
+				button_Update.Enabled = true;
+				collapsableGroupBox_Settings.Enabled = true;
 				MessageBox.Show(String.Format(LordeNix.Properties.Resources.Text_InstallUpdateError, Ex.Message), LordeNix.Properties.Resources.Text_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			finally

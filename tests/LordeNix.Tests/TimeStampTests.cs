@@ -255,6 +255,20 @@ namespace LordeNix.Tests
             }
         }
 
+        [Fact]
+        public void TimeStampInfo_ShowsAStampThatCarriesNoTsaCertificate()
+        {
+            CMS.TimeStamp stamp = new CMS.TimeStamp(0x300, null, 0) { TSAName = "TSA One", SerialNumber = "01", Time = DateTime.Now };
+            string[] shown = null;
+            using (UiDriver.AnswerEach<TimeStampInfo>(form =>
+            {
+                shown = new[] { UiDriver.Find(form, "textBox_Service_TSAName").Text, UiDriver.Find(form, "linkLabel_Service_TSACertificate").Text };
+                form.Close();
+            }))
+                TimeStampInfo.Show(null, stamp);
+            Assert.Equal(new[] { "TSA One", "" }, shown);
+        }
+
         #endregion
 
         #region Helpers

@@ -197,6 +197,27 @@ namespace LordeNix.Tests
             Assert.Empty(GetFiles("-e"));
         }
 
+        [Fact]
+        public void FilesGrid_KeepsTheOutputNameTypedInItsCell_AndTheDesignerKeepsOutputFileNotExistsErrorOn()
+        {
+            string input = MakeFile("a.txt", 10), typed = Path.Combine(dir, "typed.out");
+            using (Form form = new Form())
+            {
+                FilesGrid grid = new FilesGrid { GetOutputFile = LordeNix.Wizard.Encrypt_Files.GetOutputFile };
+                form.Controls.Add(grid);
+                form.Show();
+                grid.AddFile(Guid.NewGuid(), input, grid.GetOutputFile(input, false, null));
+                grid.CurrentCell = grid.Rows[0].Cells["Column_OutputFile"];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = typed;
+                grid.CurrentCell = grid.Rows[0].Cells["Column_InputFile"];
+                Assert.Equal(typed, grid.FileEntries.Single().OutputFile.Text);
+
+                grid.OutputFileNotExistsError = true;
+                Assert.True(System.ComponentModel.TypeDescriptor.GetProperties(grid)["OutputFileNotExistsError"].ShouldSerializeValue(grid));
+            }
+        }
+
         // ---- how the program opens the wizards ----
 
         static string[] GetFiles(params string[] args)
