@@ -212,7 +212,7 @@ namespace LordeNix.Wizard
 						catch(Exception exc)
 						{
                             task.Result.State = ProceedState.Error;
-                            task.Result.Message = string.Format(Properties.Resources.Text_OpenSourceFileError, task.InputFile, exc.Message);
+                            task.Result.Message = string.Format(Properties.Resources.Text_OpenSourceFileError, task.SourceFile, exc.Message);
 						}
 					}
 				}
@@ -253,27 +253,32 @@ namespace LordeNix.Wizard
 					destination.Close();
 					if ((task.Result.State == ProceedState.Abort) || (task.Result.State == ProceedState.Error))
 					{
-						// On failure a partial output is removed only when it is a separate file.
-						// The input itself is never deleted here.
-						if (task.InputFile != task.OutputFile)
+						// On failure the partial output is removed: the separate output file, or the
+						// temp file when the output is the input. The input itself is never deleted here.
+						try
 						{
-							try
-							{
-								System.IO.File.Delete(task.OutputFile);
-							}
-							catch
-							{
-							}
+							System.IO.File.Delete(outputFile);
+						}
+						catch
+						{
 						}
 					}
 					else
 					{
 						if (task.InputFile == task.OutputFile)
 						{
-							// Delete comes first because File.Move fails when the destination
-							// already exists.
-							System.IO.File.Delete(task.InputFile);
-							System.IO.File.Move(outputFile, task.InputFile);
+							// The result is copied over the input, so a file that cannot be written
+							// keeps its original and the failure is this file's error.
+							try
+							{
+								System.IO.File.Copy(outputFile, task.InputFile, true);
+							}
+							catch (Exception exc)
+							{
+								task.Result.State = ProceedState.Error;
+								task.Result.Message = string.Format(Properties.Resources.Sign_Proceed_OutputFileError, task.OutputFile, exc.Message);
+							}
+							System.IO.File.Delete(outputFile);
 						}
 					}
 				}

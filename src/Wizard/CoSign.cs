@@ -252,7 +252,7 @@ namespace LordeNix.Wizard
 						catch (Exception Ex)
 						{
 							Task.Result.State = ProceedState.Error;
-							Task.Result.Message = String.Format(Properties.Resources.Text_OpenSourceFileError, Task.InputFile, Ex.Message);
+							Task.Result.Message = String.Format(Properties.Resources.Text_OpenSourceFileError, Task.SourceFile, Ex.Message);
 						}
 					}
 
@@ -308,27 +308,33 @@ namespace LordeNix.Wizard
 					{
 						OutputTempStream.Close();
 
-						// On failure or abort, a separate output file is removed. When the output
-						// is the input, the original is left in place.
+						// On failure or abort, the output is removed: a separate output file, or the
+						// temp file when the output is the input, whose original is left in place.
 						if ((Task.Result.State == ProceedState.Abort) || (Task.Result.State == ProceedState.Error))
 						{
-							if (Task.InputFile != Task.OutputFile)
+							try
 							{
-								try
-								{
-									File.Delete(Task.OutputFile);
-								}
-								catch
-								{
-								}
+								File.Delete(OutputFile);
+							}
+							catch
+							{
 							}
 						}
 						else if (Task.InputFile == Task.OutputFile)
 						{
-							// Replace the original with the temp result only after the streams are
-							// closed and the signing succeeded.
-							File.Delete(Task.InputFile);
-							File.Move(OutputFile, Task.InputFile);
+							// Copy the temp result over the original only after the streams are
+							// closed and the signing succeeded; a file that cannot be written keeps
+							// its original and the failure is this file's error.
+							try
+							{
+								File.Copy(OutputFile, Task.InputFile, true);
+							}
+							catch (Exception Ex)
+							{
+								Task.Result.State = ProceedState.Error;
+								Task.Result.Message = String.Format(Properties.Resources.Sign_Proceed_OutputFileError, Task.OutputFile, Ex.Message);
+							}
+							File.Delete(OutputFile);
 						}
 					}
 

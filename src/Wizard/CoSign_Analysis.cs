@@ -140,7 +140,7 @@ namespace LordeNix.Wizard
             task.Result.State = ProceedState.Error;
             task.Result.Message = String.Format(
               Properties.Resources.Text_OpenSourceFileError,
-              task.InputFile,
+              task.SourceFile,
               error.Message);
           }
 

@@ -242,7 +242,7 @@ namespace LordeNix.Wizard
 					catch (Exception ex)
 					{
 						Current.Result.State = ProceedState.Error;
-						Current.Result.Message = string.Format(LordeNix.Properties.Resources.Text_OpenSourceFileError, Current.InputFile, ex.Message);
+						Current.Result.Message = string.Format(LordeNix.Properties.Resources.Text_OpenSourceFileError, Current.SourceFile, ex.Message);
 					}
 				}
 
@@ -291,11 +291,19 @@ namespace LordeNix.Wizard
 					}
 					else if (Current.InputFile == Current.OutputFile)
 					{
-						// The original is deleted before the move because File.Move fails if the
-						// destination exists. This runs only on success, so a failed or aborted
-						// file keeps its original contents.
-						File.Delete(Current.InputFile);
-						File.Move(OutputPath, Current.InputFile);
+						// The result is copied over the original only on success, so a failed or
+						// aborted file keeps its original contents, and so does a file that cannot
+						// be written, whose failure is this file's error.
+						try
+						{
+							File.Copy(OutputPath, Current.InputFile, true);
+						}
+						catch (Exception ex)
+						{
+							Current.Result.State = ProceedState.Error;
+							Current.Result.Message = string.Format(LordeNix.Properties.Resources.Sign_Proceed_OutputFileError, Current.OutputFile, ex.Message);
+						}
+						File.Delete(OutputPath);
 					}
 				}
 

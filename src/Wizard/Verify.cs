@@ -158,7 +158,7 @@ namespace LordeNix.Wizard
                         catch ( Exception ex )
                         {
                             task.Result.State = ProceedState.Error;
-                            task.Result.Message = String.Format( Properties.Resources.Text_OpenSourceFileError, task.InputFile, ex.Message );
+                            task.Result.Message = String.Format( Properties.Resources.Text_OpenSourceFileError, task.OutputFile, ex.Message );
                         }
                     }
                     else

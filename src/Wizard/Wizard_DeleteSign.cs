@@ -139,7 +139,7 @@ namespace LordeNix.Wizard
 					catch (Exception exc)
 					{
 						task.Result.State = ProceedState.Error;
-						task.Result.Message = String.Format(Resources.Text_OpenSourceFileError, task.InputFile, exc.Message);
+						task.Result.Message = String.Format(Resources.Text_OpenSourceFileError, task.SourceFile, exc.Message);
 					}
 
 				}

@@ -245,6 +245,67 @@ namespace LordeNix.Tests
             Assert.Equal(0, OpenSslVerify(signature));
         }
 
+        // Clicks Next on the Proceed page and waits for the results: the file has failed with the write error.
+        static void FailsToWrite<T>(Wizard<T> Wizard) where T : FileData
+        {
+            UiDriver.Click(Wizard.NextButton);
+            UiDriver.WaitFor(() => Wizard.Engine.ActivePage is Base_Results<T>);
+            Assert.Equal(ProceedState.Error, Wizard.Engine.Context.Tasks[0].Result.State);
+            Assert.StartsWith(string.Format(Properties.Resources.Sign_Proceed_OutputFileError, Wizard.Engine.Context.Tasks[0].OutputFile, ""), Wizard.Engine.Context.Tasks[0].Result.Message);
+        }
+
+        static int Chattr(string Flag, string File)
+        {
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start("chattr", Flag + " \"" + File + "\""))
+            {
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        [Fact]
+        public void InPlace_WhenTheInputCannotBeReplaced_EachJobFails_AndTheOriginalStays()
+        {
+            string signature = TwoSigners(false);
+            byte[] before = File.ReadAllBytes(signature);
+            FileData_AddSign.Initialize(false, new X509Certificate2Collection(Two));
+            FileData_CoSign.Initialize(false, false, new X509Certificate2Collection(Two));
+            FileData_DeleteSign.Initialize(false, false);
+            // Readable but neither deletable nor writable, as a locked file is (the tests run as root).
+            Assert.Equal(0, Chattr("+i", signature));
+            try
+            {
+                using (Wizard<FileData_AddSign> wizard = Start(Properties.Resources.WizardConfig_AddSign, new FileData_AddSign(Guid.NewGuid(), signature, 0, "", false, "")))
+                {
+                    Next(wizard);   // Files: output = input
+                    Next(wizard);   // Certificates
+                    FailsToWrite(wizard);
+                }
+                using (Wizard<FileData_CoSign> wizard = Start(Properties.Resources.WizardConfig_CoSign, new FileData_CoSign(Guid.NewGuid(), signature, 0, "", false, "")))
+                {
+                    Next(wizard);   // Files
+                    Next(wizard);   // Analysis
+                    Tick(wizard, wizard.Engine.Context.Tasks[0].Signatures[0]);
+                    Next(wizard);   // Signs
+                    Next(wizard);   // Certificates
+                    FailsToWrite(wizard);
+                }
+                using (Wizard<FileData_DeleteSign> wizard = Start(Properties.Resources.WizardConfig_DeleteSign, new FileData_DeleteSign(Guid.NewGuid(), signature, 0, "", false, "")))
+                {
+                    Next(wizard);   // Files
+                    Next(wizard);   // Analysis
+                    Tick(wizard, wizard.Engine.Context.Tasks[0].Signatures[0]);
+                    Next(wizard);   // Signs
+                    FailsToWrite(wizard);
+                }
+            }
+            finally
+            {
+                Chattr("-i", signature);
+            }
+            Assert.Equal(before, File.ReadAllBytes(signature));
+        }
+
         [Fact]
         public void AddSign_WhenTheSignerHasNoKey_FailsAndLeavesTheInputAsItWas()
         {
