@@ -150,6 +150,7 @@ namespace LordeNix.Wizard
 				this.certificatesGrid.Sort();
 				EnableButtons();
 			}
+			certStore.Dispose();
 		}
 
 		private void button_Remove_Click(object sender, System.EventArgs e)

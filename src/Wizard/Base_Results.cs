@@ -51,7 +51,7 @@ namespace LordeNix.Wizard
 
 		public override System.Windows.Forms.Control InitialControl
 		{
-			get { return Context.Wizard.NextButton; }
+			get { return Context.Wizard.FinishButton; }
 		}
 
 		#endregion

@@ -187,6 +187,7 @@ namespace LordeNix.Wizard
 				// Enable/Disable buttons
 				this.EnableButtons();
 			} // if
+			certificateStore.Dispose();
 		} // private void button_AddFromStore_Click(object sender, EventArgs e)
 
 		private void button_Remove_Click(object sender, EventArgs e)

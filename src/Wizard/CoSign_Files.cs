@@ -412,6 +412,7 @@ namespace LordeNix.Wizard
                     if (FileDialog.FileName == InputFile)
                     {
                         MessageBox.Show(String.Format(Properties.Resources.FilesGrid_OutputFileEqualsInputFile), Properties.Resources.Text_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        FileDialog.Dispose();
                         return;
                     }
 
@@ -428,6 +429,7 @@ namespace LordeNix.Wizard
                     // column.
                     chooseFiles.filesGrid.DoOutputFileChangedEvent(new FilesGrid.FileEntry(Row));
                 }
+                FileDialog.Dispose();
             }
         }
 

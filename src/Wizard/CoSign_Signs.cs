@@ -840,6 +840,7 @@ namespace LordeNix.Wizard
                             sigStatus.ErrorMessage = "";
                             GetSignStatus(row);
                         }
+                        formCertificateStore.Dispose();
                     }
                     else
                     {

@@ -553,6 +553,7 @@ namespace LordeNix.Wizard
                                Resources.FilesGrid_OutputFileEqualsInputFile),
                            Resources.Text_Error, MessageBoxButtons.OK,
                            MessageBoxIcon.Error);
+                        FileDialog.Dispose();
                         return;
                     }
                     // This changes the CellText already stored in the Tag, so Tag and Value stay
@@ -568,6 +569,7 @@ namespace LordeNix.Wizard
                     // filesGrid_SourceFileChangedEvent.
                     chooseFiles.filesGrid.DoOutputFileChangedEvent(new FilesGrid.FileEntry(Row));
                 }
+                FileDialog.Dispose();
             }
         }
 

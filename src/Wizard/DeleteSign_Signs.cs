@@ -936,6 +936,7 @@ namespace LordeNix.Wizard
                 SignatureStatus.ErrorMessage = "";
                 GetSignStatus(Row);
                 }
+              CertificateStore.Dispose();
               }
             else
               {

@@ -92,10 +92,13 @@ namespace LordeNix.Wizard
 
             filesGrid_Attached.CellBeginEdit += filesGrid_CellBeginEdit;
             filesGrid_Attached.OutputFileChangedEvent += filesGrid_OutputFileChangedEvent;
+            // The constructor has attached the FileAdded handlers already; each stays attached once.
+            filesGrid_Attached.FileAddedEvent -= filesGrid_Attached_FileAddedEvent;
             filesGrid_Attached.FileAddedEvent += filesGrid_Attached_FileAddedEvent;
             filesGrid_Attached.SelectionChanged += filesGrid_SelectionChanged;
             filesGrid_Detached.CellBeginEdit += filesGrid_CellBeginEdit;
             filesGrid_Detached.OutputFileChangedEvent += filesGrid_OutputFileChangedEvent;
+            filesGrid_Detached.FileAddedEvent -= filesGrid_Detached_FileAddedEvent;
             filesGrid_Detached.FileAddedEvent += filesGrid_Detached_FileAddedEvent;
             filesGrid_Detached.SelectionChanged += filesGrid_SelectionChanged;
 
