@@ -27,6 +27,7 @@ namespace LordeNix
         {
             About dialog = new About();
             dialog.ShowDialog();
+            dialog.Dispose();
             License.IsLicenseValid();
         }
 

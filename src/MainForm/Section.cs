@@ -104,12 +104,16 @@ namespace LordeNix.MainForm
             // Width 400 gives 200 and 200; width 401 gives 200 and 201.
             Rectangle Rectangle = new Rectangle(0, 0, Panel_Label.Width >> 1, Panel_Label.Height);
 
-            using (LinearGradientBrush LinearGradientBrush = new LinearGradientBrush(
-                                                                     Rectangle,
-                                                                     Color.White, Color.Gainsboro,
-                                                                     LinearGradientMode.Horizontal))
+            // A gradient brush cannot be built over an empty rectangle (a label panel 0 or 1 pixel wide).
+            if (Rectangle.Width > 0)
             {
-                PaintEventArgs.Graphics.FillRectangle(LinearGradientBrush, Rectangle);
+                using (LinearGradientBrush LinearGradientBrush = new LinearGradientBrush(
+                                                                         Rectangle,
+                                                                         Color.White, Color.Gainsboro,
+                                                                         LinearGradientMode.Horizontal))
+                {
+                    PaintEventArgs.Graphics.FillRectangle(LinearGradientBrush, Rectangle);
+                }
             }
 
             using (SolidBrush SolidBrush = new SolidBrush(Color.Gainsboro))

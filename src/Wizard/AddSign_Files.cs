@@ -520,6 +520,7 @@ namespace LordeNix.Wizard
                         chooseFiles.filesGrid.DoOutputFileChangedEvent(new FilesGrid.FileEntry(Row));
                     }
                 }
+                openFileDialog.Dispose();
             }
         }
 

@@ -151,6 +151,7 @@ namespace LordeNix.Wizard
                 certificatesGrid.Sort();
                 EnableButtons();
             }
+            certificateStore.Dispose();
         }
 
 
@@ -245,6 +246,7 @@ namespace LordeNix.Wizard
                 certificatesGrid.Sort();
                 EnableButtons();
             }
+            openFileDialog.Dispose();
         }
 
 

@@ -88,6 +88,7 @@ namespace LordeNix.Wizard {
 				if(connectionSettings_UI.ShowDialog() == DialogResult.OK) {
 					collapsableGroupBox_CheckBox_CAdES.Tag = connectionSettings_UI.ConnectionSettings;
 				}
+				connectionSettings_UI.Dispose();
 			}
 		}
 		/// <summary>
@@ -108,6 +109,7 @@ namespace LordeNix.Wizard {
 				textBox_CAdES_Address.Text = settings.TSA[chooseTSA.TSA_Name].Uri;
 				collapsableGroupBox_CheckBox_CAdES.Tag = new ConnectionSettings(settings.TSA[chooseTSA.TSA_Name]);
 			}
+			chooseTSA.Dispose();
 		}
 		#endregion
 		#region SignerLocation UI

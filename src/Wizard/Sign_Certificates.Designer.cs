@@ -126,6 +126,7 @@ namespace LordeNix.Wizard
                 this.certificatesGrid.Sort();
                 EnableButtons();
             }
+            certificateStore.Dispose();
         }
         private void button_Remove_Click(object sender, EventArgs e)
         {
@@ -200,6 +201,7 @@ namespace LordeNix.Wizard
                 this.certificatesGrid.Sort();
                 EnableButtons();
             }
+            certificateStore.Dispose();
         }
         private bool? IsTokenGostMode()
         {

@@ -685,6 +685,7 @@ namespace LordeNix.Wizard
                             signatureStatus.ErrorMessage = "";
                             GetSignStatus(row);
                         }
+                        store.Dispose();
                     }
                     else
                         GetCertificateStatus(row);
