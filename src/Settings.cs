@@ -482,8 +482,11 @@ namespace LordeNix
                 Services = RegistryKey.OpenSubKey(Properties.Resources.TSA);
                 // The whole TSA tree is removed and rebuilt, so services deleted from the
                 // dictionary leave no subkeys behind.
-                if (Services != null) Services.Close();
-                if (Services != null) RegistryKey.DeleteSubKeyTree(Properties.Resources.TSA);
+                if (Services != null)
+                {
+                    Services.Close();
+                    RegistryKey.DeleteSubKeyTree(Properties.Resources.TSA);
+                }
             
                 Services = RegistryKey.CreateSubKey(Properties.Resources.TSA);
 
