@@ -385,7 +385,7 @@ namespace LordeNix
             if (CAdES_ConnectionSettings != null)
             {
                 CMS.TimeStamp TimeStamp = new CMS.TimeStamp((uint)CMS.Signature.SignatureKind.CadesTimeStampV2Attribute, Signature, 0);
-                ((CMS.Signature)TimeStamp).Tag = new CMS.CAdES_Settings(
+                TimeStamp.Tag = new CMS.CAdES_Settings(
                     CAdES_ConnectionSettings.Uri,
                     (int)(CAdES_ConnectionSettings.AuthType == ConnectionSettings.AuthTypes.None ? ConnectionSettings.AuthTypes.CADES_AUTH_ANONYMOUS : CAdES_ConnectionSettings.AuthType),
                     CAdES_ConnectionSettings.Username,
@@ -1343,7 +1343,7 @@ namespace LordeNix
                 if (CAdES_ConnectionSettings != null)
                 {
                     CMS.TimeStamp TimeStamp = new CMS.TimeStamp((uint)CMS.Signature.SignatureKind.CadesTimeStampV2Attribute, Signature, 0);
-                    ((CMS.Signature)TimeStamp).Tag = new CMS.CAdES_Settings(
+                    TimeStamp.Tag = new CMS.CAdES_Settings(
                         CAdES_ConnectionSettings.Uri,
                         (int)(CAdES_ConnectionSettings.AuthType == ConnectionSettings.AuthTypes.None ? ConnectionSettings.AuthTypes.CADES_AUTH_ANONYMOUS : CAdES_ConnectionSettings.AuthType),
                         CAdES_ConnectionSettings.Username,
@@ -1353,7 +1353,7 @@ namespace LordeNix
                         (int)(CAdES_ConnectionSettings.ProxyAuthType == ConnectionSettings.AuthTypes.None ? ConnectionSettings.AuthTypes.CADES_AUTH_ANONYMOUS : CAdES_ConnectionSettings.ProxyAuthType),
                         CAdES_ConnectionSettings.ProxyUsername,
                         CAdES_ConnectionSettings.ProxyPassword);
-                    ((CMS.Signature)Signature).InnerSignatures.Add(TimeStamp);
+                    Signature.InnerSignatures.Add(TimeStamp);
                 }
                 else if (SignatureTimestamp_ConnectionSettings != null)
                 {
@@ -1362,7 +1362,7 @@ namespace LordeNix
                     {
                         CMS.TimeStamp TimeStamp = new CMS.TimeStamp((uint)CMS.Signature.SignatureKind.SignatureTimeStamp, Signature, i, TimeStamps[i]);
                         ParseTimeStamps(TimeStamp);
-                        ((CMS.Signature)Signature).InnerSignatures.Add(TimeStamp);
+                        Signature.InnerSignatures.Add(TimeStamp);
                     }
                 }
             }
@@ -1775,7 +1775,7 @@ namespace LordeNix
                     {
                         // The last piece is shorter than 32768 bytes, so its length is encoded
                         // with ASN1Length rather than the fixed 82 80 00 form.
-                        MemoryStream.WriteByte((byte)(byte)ASN1Tag.OctetString);
+                        MemoryStream.WriteByte((byte)ASN1Tag.OctetString);
                         ASN1Length = new ASN1Length(OctetStringCount);
                         MemoryStream.Write(ASN1Length.GetBytes(), 0, ASN1Length.GetLength());
                         MemoryStream.Write(OctetString, 0, OctetStringCount);
