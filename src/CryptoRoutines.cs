@@ -498,7 +498,7 @@ namespace LordeNix
                                             // Bit 0x100 marks a timestamp. A non-TimeStamp object
                                             // that carries that bit is inconsistent, so it throws
                                             // rather than being treated as a mismatch.
-                                            if (((SignatureToFind.Kind & 0x100) == 0x100) || (SingatureItem.Kind & 0x100) == 0x100)
+                                            if (((SignatureToFind.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp) || (SingatureItem.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                                                 throw new Exception("CompareMessageSignatures(): wrong Signature.Kind");
                                         }
                                         else
@@ -507,7 +507,7 @@ namespace LordeNix
                                             // match, so the search moves on to the next candidate.
                                             if (TimeStampToFind == null && TimeStampItem != null || TimeStampToFind != null && TimeStampItem == null)
                                                 continue;
-                                            if (((TimeStampToFind.Kind & 0x100) != 0x100) || ((TimeStampItem.Kind & 0x100) != 0x100))
+                                            if (((TimeStampToFind.Kind & CMS.TypeSignatureKind.TimeStamp) != CMS.TypeSignatureKind.TimeStamp) || ((TimeStampItem.Kind & CMS.TypeSignatureKind.TimeStamp) != CMS.TypeSignatureKind.TimeStamp))
                                                 throw new Exception("CompareMessageSignatures(): wrong TimeStamp.Kind");
 
                                             // Decoded fields are filled in lazily from
@@ -646,7 +646,7 @@ namespace LordeNix
             {
                 CMS.Signature Signature = Signatures[i];
 
-                if ((Signature.Kind & 0x100) == 0x100)
+                if ((Signature.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                 {
                     CMS.TimeStamp TimeStamp = Signature as CMS.TimeStamp;
                     if (TimeStamp == null)
@@ -722,7 +722,7 @@ namespace LordeNix
             {
                 CMS.Signature Signature = Signatures[i];
 
-                if ((Signature.Kind & 0x100) == 0x100)
+                if ((Signature.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                 {
                     CMS.TimeStamp TimeStamp = Signature as CMS.TimeStamp;
                     if (TimeStamp == null)
@@ -770,7 +770,7 @@ namespace LordeNix
             {
                 CMS.Signature Signature = Signatures[i];
 
-                if ((Signature.Kind & 0x100) == 0x100)
+                if ((Signature.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                 {
                     CMS.TimeStamp TimeStamp = Signature as CMS.TimeStamp;
                     if (TimeStamp == null)
