@@ -157,7 +157,7 @@ namespace LordeNix
             public CertificateHash(X509Certificate2 Certificate)
             {
                 m_Certificate = Certificate;
-                string CryptAlgOID = SPS.Crypto.CMS.GetCryptAlgOID(Certificate, 1);
+                string CryptAlgOID = SPS.Crypto.CMS.GetCryptAlgOID(Certificate, SPS.Crypto.WinCrypt.CRYPT_HASH_ALG_OID_GROUP_ID);
                 // создаем крипто-провайдер
                 m_CCryptProv = new SPS.Crypto.CCryptProv();
                 try
