@@ -846,11 +846,11 @@ namespace LordeNix
             if (EnterPin == null)
                 throw new Exception("Sign(): EnterPin");
 
-            TokenGost.Certificate Certificate2 = Certificates[0] as TokenGost.Certificate;
-            if (Certificate2 == null)
+            TokenGost.Certificate TokenCertificate = Certificates[0] as TokenGost.Certificate;
+            if (TokenCertificate == null)
                 throw new ArgumentException("Sign(): Wrong certificate type");
 
-            string OriginalKeyAlgorithm = Certificate2.PublicKey.Oid.Value;
+            string OriginalKeyAlgorithm = TokenCertificate.PublicKey.Oid.Value;
 
             Oid GostOid = null;
             // Maps the token's key algorithm OID to the digest OID used for hashing and for the
@@ -897,7 +897,7 @@ namespace LordeNix
                 {
                     // A wrong PIN or a PIN of bad length asks again with repeat set, with no limit
                     // on retries. Any other token error propagates.
-                    Signature = TokenGost.Sign(Certificate2, MessageHash, EnterPin(Certificate2.TokenSerial, repeat));
+                    Signature = TokenGost.Sign(TokenCertificate, MessageHash, EnterPin(TokenCertificate.TokenSerial, repeat));
                 }
                 catch (Pkcs11Exception pe) when (pe.RV == CKR.CKR_PIN_LEN_RANGE || pe.RV == CKR.CKR_PIN_INVALID || pe.RV == CKR.CKR_PIN_INCORRECT)
                 {
@@ -907,7 +907,7 @@ namespace LordeNix
                 break;
             }
 
-            CMSMessage = CMS.AddMessgeSignature(CMSMessage, Signature, Certificate2, GostOid.Value, OriginalKeyAlgorithm);
+            CMSMessage = CMS.AddMessgeSignature(CMSMessage, Signature, TokenCertificate, GostOid.Value, OriginalKeyAlgorithm);
 
             if (Detached)
                 OutputStream.Write(CMSMessage, 0, CMSMessage.Length);
