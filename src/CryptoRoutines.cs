@@ -1424,13 +1424,13 @@ namespace LordeNix
             {
                 TimeStampToken oToken = new TimeStampToken(new Org.BouncyCastle.Cms.CmsSignedData(TimeStamp.EncodedTimeStamp));
 
-                Org.BouncyCastle.X509.X509Certificate X509Certificate509 = null;
+                Org.BouncyCastle.X509.X509Certificate TsaCertificate = null;
                 if (Certificate == null)
-                    X509Certificate509 = Utils.GetTsaCertificate(oToken);
+                    TsaCertificate = Utils.GetTsaCertificate(oToken);
                 else
-                    X509Certificate509 = SPS.Crypto.BouncyCastleEx.ConvertCertificate(Certificate);
+                    TsaCertificate = SPS.Crypto.BouncyCastleEx.ConvertCertificate(Certificate);
 
-                oToken.Validate(X509Certificate509);
+                oToken.Validate(TsaCertificate);
             }
             catch (Exception ex)
             {
