@@ -115,10 +115,8 @@ namespace LordeNix
             {
                 string cmdLine = "";
 
-                foreach ( T res in Engine.Context.Tasks )
+                foreach ( T task in Engine.Context.Tasks )
                 {
-                    FileData task = ( FileData ) res;
-
                     // Only OK tasks contribute paths. An OK task with an empty OutputFile still
                     // adds a pair of empty quotes.
                     if ( task.Result.State == ProceedState.OK )
