@@ -675,8 +675,6 @@ namespace LordeNix
 			// comparison is used.
 			if (object.ReferenceEquals(e.Column, Column_LastWriteTime))
 			{
-				DataGridViewRow Row1 = Rows[e.RowIndex1];
-				DataGridViewRow Row2 = Rows[e.RowIndex2];
 				try
 				{
 					DateTime DateTime1 = DateTime.Parse(e.CellValue1.ToString());
