@@ -272,7 +272,7 @@ namespace LordeNix
 
                         // These values are written only when the key is new. A stored 0 means Off,
                         // so a fresh install does not check for updates at startup.
-                        RegistryKey.SetValue(Properties.Resources.Settings_AutoUpdate, 0, RegistryValueKind.DWord);
+                        RegistryKey.SetValue(Properties.Resources.Settings_AutoUpdate, (int)AutoUpdateMode.Off, RegistryValueKind.DWord);
 
                         // Дата последнего изменения исполняемого файла программы.
 
