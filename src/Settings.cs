@@ -596,7 +596,7 @@ namespace LordeNix
             {
                 // Any non-zero DWord reads as true. A missing value, or one of another kind, makes
                 // the cast throw, and the default is returned.
-                return ((int)RegistryKey.GetValue(Name) == 0 ? 0 : 1) == 1;
+                return (int)RegistryKey.GetValue(Name) != 0;
             }
             catch
             {
