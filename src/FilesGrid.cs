@@ -22,13 +22,13 @@ namespace LordeNix
 		#region Delegate and event delarations
 
 		public delegate CellText GetOutputFileDelegate(string InputFile, bool FileNameOnly, DataGridViewRow Row);
-		private GetOutputFileDelegate m_GetOutputFileDelegate = default(GetOutputFileDelegate);
+		private GetOutputFileDelegate m_GetOutputFileDelegate;
 
 		public delegate bool CheckInputFileDelegate(string InputFile);
-		private CheckInputFileDelegate m_CheckInputFileDelegate = default(CheckInputFileDelegate);
+		private CheckInputFileDelegate m_CheckInputFileDelegate;
 
 		public delegate void SetupOutputFileDialogDelegate(FileDialog FileDialog, DataGridViewRow Row);
-		private SetupOutputFileDialogDelegate m_SetupOutputFileDialogDelegate = default(SetupOutputFileDialogDelegate);
+		private SetupOutputFileDialogDelegate m_SetupOutputFileDialogDelegate;
 
 		public delegate void FileAddedDelegate(object Sender, FileEntry FileEntry);
 		private FileAddedDelegate FileAddedDelegateReference;
