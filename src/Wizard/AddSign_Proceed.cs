@@ -60,7 +60,7 @@ namespace LordeNix.Wizard
 				filesGrid.AddFile(task.ID, task.InputFile, task.InputFileSize,
 					new FilesGrid.CellText(false, task.OutputFile));
 			}
-			сertificatesGrid.Certificates = FileData_AddSign.Certificates;
+			certificatesGrid.Certificates = FileData_AddSign.Certificates;
 
 			Settings.Trace(string.Format("[{0}] < [{1}] - ",
 				typeof(AddSign_Proceed).ToString(), MethodInfo.GetCurrentMethod().ToString()));

@@ -38,8 +38,7 @@ namespace LordeNix.Wizard
 		protected GroupBox groupBox_Files;
 		protected GroupBox groupBox_Certificates;
 		protected FilesGrid filesGrid;
-		// The name starts with a Cyrillic 'с' (U+0441), as all its callers write it.
-		protected SPS.UI.WinForms.CertificateStore.CertificatesGrid сertificatesGrid;
+		protected SPS.UI.WinForms.CertificateStore.CertificatesGrid certificatesGrid;
 		protected Label label_FileName;
 		protected Button button_Pass;
 		protected Button button_Abort;
@@ -113,7 +112,7 @@ namespace LordeNix.Wizard
 		}
 
 		/// <summary>
-		/// Fills filesGrid (and сertificatesGrid) from Context.Tasks; called by Activate.
+		/// Fills filesGrid (and certificatesGrid) from Context.Tasks; called by Activate.
 		/// </summary>
 		protected virtual void LoadTasks()
 		{
@@ -221,7 +220,7 @@ namespace LordeNix.Wizard
 			groupBox_Files = new GroupBox();
 			groupBox_Certificates = new GroupBox();
 			filesGrid = new FilesGrid();
-			сertificatesGrid = new SPS.UI.WinForms.CertificateStore.CertificatesGrid();
+			certificatesGrid = new SPS.UI.WinForms.CertificateStore.CertificatesGrid();
 			label_FileName = new Label();
 			progressBar_File = new ProgressBar();
 			label_AllFiles = new Label();
@@ -273,18 +272,18 @@ namespace LordeNix.Wizard
 			// 
 			// groupBox_Certificates
 			// 
-			groupBox_Certificates.Controls.Add(сertificatesGrid);
+			groupBox_Certificates.Controls.Add(certificatesGrid);
 			groupBox_Certificates.Dock = DockStyle.Fill;
 			groupBox_Certificates.Name = "groupBox_Certificates";
 			groupBox_Certificates.TabIndex = 1;
 			groupBox_Certificates.TabStop = false;
 			groupBox_Certificates.Text = Properties.Resources.Base_Proceed_groupBox_Certificates_Text;
 			// 
-			// сertificatesGrid
+			// certificatesGrid
 			// 
-			сertificatesGrid.Dock = DockStyle.Fill;
-			сertificatesGrid.Name = "сertificatesGrid";
-			сertificatesGrid.TabIndex = 0;
+			certificatesGrid.Dock = DockStyle.Fill;
+			certificatesGrid.Name = "certificatesGrid";
+			certificatesGrid.TabIndex = 0;
 			// 
 			// label_FileName
 			// 

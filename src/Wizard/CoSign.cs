@@ -59,7 +59,7 @@ namespace LordeNix.Wizard
 				filesGrid.AddFile(Task.ID, Task.InputFile, Task.InputFileSize, new FilesGrid.CellText(false, Task.OutputFile));
 			}
 
-			сertificatesGrid.Certificates = FileData_CoSign.CoSignCertificates;
+			certificatesGrid.Certificates = FileData_CoSign.CoSignCertificates;
 
 			Settings.Trace(String.Format("[{0}] < [{1}] - ", MethodBase.GetCurrentMethod().DeclaringType, MethodBase.GetCurrentMethod()));
 		}

@@ -30,7 +30,7 @@ namespace LordeNix.Wizard
         filesGrid.AddFile(task.ID, task.InputFile, new FilesGrid.CellText(false, task.OutputFile));
       }
 
-      сertificatesGrid.Certificates = FileData_Encrypt.Certificates;
+      certificatesGrid.Certificates = FileData_Encrypt.Certificates;
       Settings.Trace(string.Format("[{0}] < [{1}] - ", MethodBase.GetCurrentMethod().DeclaringType.ToString(), MethodBase.GetCurrentMethod()));
     }
 

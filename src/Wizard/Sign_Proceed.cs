@@ -34,7 +34,7 @@ namespace LordeNix.Wizard
 			{
 				this.filesGrid.AddFile(task.ID, task.InputFile, new FilesGrid.CellText(false, task.OutputFile));
             }
-            this.сertificatesGrid.Certificates = FileData_Sign.Certificates;
+            this.certificatesGrid.Certificates = FileData_Sign.Certificates;
             
 			Settings.Trace(string.Format("[{0}] < [{1}] - ",
 				System.Reflection.MethodBase.GetCurrentMethod().DeclaringType,
