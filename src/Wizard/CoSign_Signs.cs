@@ -347,7 +347,7 @@ namespace LordeNix.Wizard
                         Helper.GetNameComponent(sigStatus.Certificate.Subject, "CN");
                     cell.ToolTipText = String.Format(Properties.Resources.Text_Sign2, cell.Value);
                 }
-                else if ((signature.Kind & 256u) == 256u)
+                else if ((signature.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                 {
                     if (timestamp == null)
                         throw new Exception("SetColumn_FileSign(): signature.Kind is TimeStamp but timestamp == null");
@@ -369,17 +369,17 @@ namespace LordeNix.Wizard
                     // Each timestamp sub-kind needs bit 256 plus one more bit: 768 is 256|512,
                     // 1280 is 256|1024 and 2304 is 256|2048. A timestamp Kind with none of these
                     // throws.
-                    if ((signature.Kind & 768u) == 768u)
+                    if ((signature.Kind & (CMS.TypeSignatureKind.File | CMS.TypeSignatureKind.TimeStamp)) == (CMS.TypeSignatureKind.File | CMS.TypeSignatureKind.TimeStamp))
                     {
                         cell.Image = Properties.Resources.MessageTimeStamp;
                         cell.ToolTipText = String.Format(Properties.Resources.Text_MessageTimeStamp, cell.Value);
                     }
-                    else if ((signature.Kind & 1280u) == 1280u)
+                    else if ((signature.Kind & (CMS.TypeSignatureKind.Signature | CMS.TypeSignatureKind.TimeStamp)) == (CMS.TypeSignatureKind.Signature | CMS.TypeSignatureKind.TimeStamp))
                     {
                         cell.Image = Properties.Resources.SignatureTimeStamp;
                         cell.ToolTipText = String.Format(Properties.Resources.Text_SignatureTimeStamp, cell.Value);
                     }
-                    else  if((signature.Kind & 2304u) == 2304u)
+                    else  if((signature.Kind & (CMS.TypeSignatureKind.CAdES | CMS.TypeSignatureKind.TimeStamp)) == (CMS.TypeSignatureKind.CAdES | CMS.TypeSignatureKind.TimeStamp))
                     {
                         cell.Image = Properties.Resources.CAdESTimeStamp;
                         cell.ToolTipText = String.Format(Properties.Resources.Text_CAdESTimeStamp, cell.Value);
@@ -389,7 +389,7 @@ namespace LordeNix.Wizard
                         throw new NotSupportedException("SetColumn_FileSign(): Not supported signature.Kind");
                     }
                 }
-                else if ((signature.Kind & 4096u) == 4096u)
+                else if ((signature.Kind & CMS.TypeSignatureKind.CounterSignature) == CMS.TypeSignatureKind.CounterSignature)
                 {
                     if (timestamp != null)
                         throw new Exception("SetColumn_FileSign(): signature.Kind is CounterSignarure but timestamp != null");

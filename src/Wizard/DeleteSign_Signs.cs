@@ -337,7 +337,7 @@ namespace LordeNix.Wizard
             Cell.Value = SignatureStatus.Certificate == null ? string.Format( "\"{0}\" - {1}", Signature.IssuerSerial.IssuerName, Signature.IssuerSerial.SerialNumber ) : Helper.GetNameComponent( SignatureStatus.Certificate.Subject, "CN" );
             Cell.ToolTipText = string.Format( Properties.Resources.Text_Sign2, Cell.Value );
             }
-          else if( ( Signature.Kind & 0x100 ) == 0x100 )
+          else if( ( Signature.Kind & CMS.TypeSignatureKind.TimeStamp ) == CMS.TypeSignatureKind.TimeStamp )
             {
             //  TimeStamp
             if( TimeStamp == null )
@@ -354,17 +354,17 @@ namespace LordeNix.Wizard
             // Timestamp subtypes are tested in this order, so the first match wins. For example,
             // Kind 0x500 fails the 0x300 test because 0x500 & 0x300 = 0x100, then passes the 0x500
             // test. A timestamp Kind with none of the 0x200, 0x400 or 0x800 bits set throws.
-            if( ( Signature.Kind & 0x300 ) == 0x300 )
+            if( ( Signature.Kind & ( CMS.TypeSignatureKind.File | CMS.TypeSignatureKind.TimeStamp ) ) == ( CMS.TypeSignatureKind.File | CMS.TypeSignatureKind.TimeStamp ) )
               {
               Cell.Image = Properties.Resources.MessageTimeStamp;
               Cell.ToolTipText = string.Format( Properties.Resources.Text_MessageTimeStamp, Cell.Value );
               }
-            else if( ( Signature.Kind & 0x500 ) == 0x500 )
+            else if( ( Signature.Kind & ( CMS.TypeSignatureKind.Signature | CMS.TypeSignatureKind.TimeStamp ) ) == ( CMS.TypeSignatureKind.Signature | CMS.TypeSignatureKind.TimeStamp ) )
               {
               Cell.Image = Properties.Resources.SignatureTimeStamp;
               Cell.ToolTipText = string.Format( Properties.Resources.Text_SignatureTimeStamp, Cell.Value );
               }
-            else if( ( Signature.Kind & 0x900 ) == 0x900 )
+            else if( ( Signature.Kind & ( CMS.TypeSignatureKind.CAdES | CMS.TypeSignatureKind.TimeStamp ) ) == ( CMS.TypeSignatureKind.CAdES | CMS.TypeSignatureKind.TimeStamp ) )
               {
               Cell.Image = Properties.Resources.CAdESTimeStamp;
               Cell.ToolTipText = string.Format( Properties.Resources.Text_CAdESTimeStamp, Cell.Value );
@@ -375,7 +375,7 @@ namespace LordeNix.Wizard
                 "SetColumn_FileSign(): Not supported signature.Kind" );
               }
             }
-          else if( ( Signature.Kind & 0x1000 ) == 0x1000 )
+          else if( ( Signature.Kind & CMS.TypeSignatureKind.CounterSignature ) == CMS.TypeSignatureKind.CounterSignature )
             {
             //  CounterSignature
             if( TimeStamp != null )

@@ -260,7 +260,7 @@ namespace LordeNix.Wizard
                 // Only the lowest byte of Kind may be set for a plain signature. Any bit above it
                 // sends the row to the timestamp or countersignature tests below. For example,
                 // 0x05 masks to 0 and counts as a signature, while 0x105 does not.
-                if (((uint)signature.Kind & 0xFFFFFF00u) == 0)
+                if ((signature.Kind & 0xFFFFFF00u) == 0)
                 {
                     if (timestamp != null)
                         throw new Exception("SetColumn_FileSign(): signature.Kind is Signarure but timestamp != null");
