@@ -73,7 +73,7 @@ namespace LordeNix.Wizard
             // Every recipient must need the same encryption algorithm as the first certificate;
             // the list is non-empty here, so index 0 exists. The second argument is passed as it
             // stands.
-            string cryptAlgOID = SPS.Crypto.CMS.GetCryptAlgOID( collection[ 0 ], 2u );
+            string cryptAlgOID = SPS.Crypto.CMS.GetCryptAlgOID( collection[ 0 ], WinCrypt.CRYPT_ENCRYPT_ALG_OID_GROUP_ID );
 
             // An empty identifier for the first certificate is treated as a broken invariant and
             // thrown, not reported to the user.
@@ -83,7 +83,7 @@ namespace LordeNix.Wizard
             List<DataGridViewRow> rows = new List<DataGridViewRow>();
             
             foreach ( X509Certificate2 certificate in collection )
-                if ( SPS.Crypto.CMS.GetCryptAlgOID( certificate, 2u ) != cryptAlgOID )
+                if ( SPS.Crypto.CMS.GetCryptAlgOID( certificate, WinCrypt.CRYPT_ENCRYPT_ALG_OID_GROUP_ID ) != cryptAlgOID )
                     rows.Add( certificatesGrid.GetRowByCertificate( certificate ) );
             
             if ( rows.Count > 0 )
