@@ -156,7 +156,7 @@ namespace LordeNix.Wizard
                 task.Detached ? detachTmpStream : null,
                 null,
                 /* OUT    IntPtr  */out task.HCRYPTMSG,
-                /* OUT    List<I5>                          */ out task.IssuerSerials,
+                /* OUT    List<X509IssuerSerial>            */ out task.IssuerSerials,
                 /* OUT    OrderedDictionary                 */ out task.Certificates,
                 /* OUT    List<SPS.Crypto.CMS.Signature>    */ out task.Signatures,
                 /* OUT    SortedDictionary<SignatureStatus> */ out signaturesStatus,
