@@ -98,8 +98,8 @@ namespace LordeNix.Wizard
           return false;
         else
         {
-          FileData_Sign taks = new FileData_Sign(fileEntry.ID, fileEntry.InputFile, fileEntry.InputFileSize, fileEntry.OutputFile.Text);
-          Context.Tasks.Add(taks);
+          FileData_Sign task = new FileData_Sign(fileEntry.ID, fileEntry.InputFile, fileEntry.InputFileSize, fileEntry.OutputFile.Text);
+          Context.Tasks.Add(task);
         }
       FileData_Sign.Detached = !checkBox_Attached.Checked;
       FileData_Sign.Zip = checkBox_Zip.Checked;
@@ -117,8 +117,8 @@ namespace LordeNix.Wizard
       foreach (FilesGrid.FileEntry fileEntry in chooseFiles.filesGrid.FileEntries)
       {
         CheckFileEntry(fileEntry, false);
-        FileData_Sign taks = new FileData_Sign(fileEntry.ID, fileEntry.InputFile, fileEntry.InputFileSize, fileEntry.OutputFile.Text);
-        Context.Tasks.Add(taks);
+        FileData_Sign task = new FileData_Sign(fileEntry.ID, fileEntry.InputFile, fileEntry.InputFileSize, fileEntry.OutputFile.Text);
+        Context.Tasks.Add(task);
       }
       FileData_Sign.Detached = !checkBox_Attached.Checked;
       FileData_Sign.Zip = checkBox_Zip.Checked;
