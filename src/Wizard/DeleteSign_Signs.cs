@@ -60,7 +60,7 @@ namespace LordeNix.Wizard
           Task.CheckedSignatures.Clear();
           }
 
-        bool NoSignsChecked = false;
+        bool SignsChecked = false;
 
         foreach( DataGridViewRow Row in dataGridView.Rows )
           {
@@ -78,12 +78,12 @@ namespace LordeNix.Wizard
               {
               FileData_DeleteSign Task = FindTaskForSignatureRow( Row );
               Task.CheckedSignatures.Add( Signature );
-              NoSignsChecked = true;
+              SignsChecked = true;
               }
             }
           }
 
-        if( NoSignsChecked == false )
+        if( SignsChecked == false )
           {
           MessageBox.Show( string.Format( Properties.Resources.DeleteSign_Signs_NoSigns ), Properties.Resources.Text_Error, MessageBoxButtons.OK, MessageBoxIcon.Error );
           return false;
