@@ -365,10 +365,10 @@ namespace LordeNix.Wizard
             {
                 DataGridViewRow Row = chooseFiles.filesGrid.Rows[e.RowIndex];
                 string InputFile = chooseFiles.filesGrid.GetRowsInputFile(Row);
-                FilesGrid.CellText Text = Row.Cells["Column_SourceFile"].Tag as FilesGrid.CellText;
+                FilesGrid.CellText SourceFile = Row.Cells["Column_SourceFile"].Tag as FilesGrid.CellText;
                 // The edit starts from the signature's folder when nothing has been chosen yet, so
                 // the user only has to type the file name.
-                if (Text.Error || String.IsNullOrEmpty(Text.Text))
+                if (SourceFile.Error || String.IsNullOrEmpty(SourceFile.Text))
                     Row.Cells["Column_SourceFile"].Value = FileRoutines.GetFilePath(InputFile);
             }
         }

@@ -487,8 +487,8 @@ namespace LordeNix.Wizard
                 DataGridViewRow Row = chooseFiles.filesGrid.Rows[e.RowIndex];
                 string InputFileName = chooseFiles.filesGrid.GetRowsInputFile(Row);
 
-                FilesGrid.CellText OutputFile = Row.Cells[Column_SourceFile.Name].Tag as FilesGrid.CellText;
-                if (OutputFile.Error || string.IsNullOrEmpty(OutputFile.Text))
+                FilesGrid.CellText SourceFile = Row.Cells[Column_SourceFile.Name].Tag as FilesGrid.CellText;
+                if (SourceFile.Error || string.IsNullOrEmpty(SourceFile.Text))
                 {
                     Row.Cells[Column_SourceFile.Name].Value = FileRoutines.GetFilePath(InputFileName);
                 }
@@ -520,11 +520,11 @@ namespace LordeNix.Wizard
                 FileDialog.CheckFileExists = true;
                 FileDialog.Title = Resources.Verify_Files_Column_OutputFile_HeaderText;
 
-                FilesGrid.CellText OutputFile = Row.Cells[Column_SourceFile.Name].Tag as FilesGrid.CellText;
+                FilesGrid.CellText SourceFile = Row.Cells[Column_SourceFile.Name].Tag as FilesGrid.CellText;
                 // The dialog opens on the current choice if one is set. Otherwise it uses the name
                 // derived from the signed file without checking that it exists. If no name can be
                 // derived, it falls back to the signed file's folder.
-                if (OutputFile.Error || string.IsNullOrEmpty(OutputFile.Text))
+                if (SourceFile.Error || string.IsNullOrEmpty(SourceFile.Text))
                 {
                     FilesGrid.CellText NewSourceFile =
                         GetSourceFile(InputFileName, true, Row);
@@ -541,7 +541,7 @@ namespace LordeNix.Wizard
                 }
                 else
                 {
-                    FileDialog.FileName = OutputFile.Text;
+                    FileDialog.FileName = SourceFile.Text;
                 }
 
                 if (FileDialog.ShowDialog() == DialogResult.OK)
@@ -558,9 +558,9 @@ namespace LordeNix.Wizard
                     }
                     // This changes the CellText already stored in the Tag, so Tag and Value stay
                     // in step without assigning the Tag again.
-                    OutputFile.Error = false;
-                    OutputFile.Text = FileDialog.FileName;
-                    Row.Cells[Column_SourceFile.Name].Value = OutputFile.Text;
+                    SourceFile.Error = false;
+                    SourceFile.Text = FileDialog.FileName;
+                    Row.Cells[Column_SourceFile.Name].Value = SourceFile.Text;
                     Row.Cells[Column_SourceFile.Name].Style.ForeColor =
                         chooseFiles.filesGrid.RowsDefaultCellStyle.ForeColor;
                     Row.Cells[Column_SourceFile.Name].Style.SelectionForeColor =
