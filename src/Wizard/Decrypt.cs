@@ -56,7 +56,7 @@ namespace LordeNix.Wizard
 				}
 			}
 
-			Boolean isOutputFile;
+			Boolean taskExists;
 
 			foreach (FilesGrid.FileEntry fe in chooseFiles.filesGrid.FileEntries)
 			{
@@ -64,7 +64,7 @@ namespace LordeNix.Wizard
 				// updated before that entry keep their new values.
 				if (!CheckFileEntry(fe, true)) return false;
 
-				isOutputFile = false;
+				taskExists = false;
 
 				// A task that already exists takes the grid's current size and output name. A row
 				// with no task gets a new task with a null last argument.
@@ -74,11 +74,11 @@ namespace LordeNix.Wizard
 						fileData.InputFileSize = fe.InputFileSize;
 						fileData.OutputFile = fe.OutputFile.Text;
 
-						isOutputFile = true;
+						taskExists = true;
 						break;
 					}
 
-				if (!isOutputFile)
+				if (!taskExists)
 				{
 					FileData_Decrypt _task = new FileData_Decrypt(fe.ID, fe.InputFile, fe.InputFileSize, fe.OutputFile.Text, null);
 					Context.Tasks.Add(_task);
@@ -118,14 +118,14 @@ namespace LordeNix.Wizard
 				}
 			}
 
-			Boolean isOutputFile;
+			Boolean taskExists;
 
 			foreach (FilesGrid.FileEntry fe in chooseFiles.filesGrid.FileEntries)
 			{
 				// The result is ignored here, so entries that fail the check still get a task.
 				CheckFileEntry(fe, false);
 
-				isOutputFile = false;
+				taskExists = false;
 
 				foreach (FileData_Decrypt fileData in Context.Tasks)
 					if (fe.ID == fileData.ID)
@@ -133,11 +133,11 @@ namespace LordeNix.Wizard
 						fileData.InputFileSize = fe.InputFileSize;
 						fileData.OutputFile = fe.OutputFile.Text;
 
-						isOutputFile = true;
+						taskExists = true;
 						break;
 					}
 
-				if (!isOutputFile)
+				if (!taskExists)
 				{
 					FileData_Decrypt _task = new FileData_Decrypt(fe.ID, fe.InputFile, fe.InputFileSize, fe.OutputFile.Text, null);
 					Context.Tasks.Add(_task);
