@@ -383,7 +383,7 @@ namespace LordeNix.Wizard
                         int state = 0;
                         foreach ( SPS.Crypto.CMS.Signature signature in task.Signatures )
                         {
-                            int curState = GetTaskState1( task, signature );
+                            int curState = GetSignatureState( task, signature );
 
                             if ( curState == 1 && state == 0 )
                                 state = 1;
@@ -462,7 +462,7 @@ namespace LordeNix.Wizard
         /// certificate is absent or was not verified. 2 means a bad signature, a bad certificate,
         /// or any inner 2.
         /// </summary>
-        private int GetTaskState1( FileData_Verify Task, SPS.Crypto.CMS.Signature Signature )
+        private int GetSignatureState( FileData_Verify Task, SPS.Crypto.CMS.Signature Signature )
         {
             if ( Task == null || Signature == null )
                 throw new ArgumentNullException();
@@ -481,7 +481,7 @@ namespace LordeNix.Wizard
 
                 foreach ( SPS.Crypto.CMS.Signature innerSignature in Signature.InnerSignatures )
                 {
-                    int curState = GetTaskState1( Task, innerSignature );
+                    int curState = GetSignatureState( Task, innerSignature );
 
                     switch ( curState )
                     {
@@ -509,7 +509,7 @@ namespace LordeNix.Wizard
 
                     foreach ( SPS.Crypto.CMS.Signature innerSignature in Signature.InnerSignatures )
                     {
-                        int curState = GetTaskState1( Task, innerSignature );
+                        int curState = GetSignatureState( Task, innerSignature );
 
                         switch ( curState )
                         {
