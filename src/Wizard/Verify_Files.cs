@@ -841,10 +841,10 @@ namespace LordeNix.Wizard
             {
                 // The column is read-only only while the rows are cleared; its previous ReadOnly
                 // setting is restored afterwards.
-                bool flag = filesGrid_Attached.Columns["Column_OutputFile"].ReadOnly;
+                bool readOnly = filesGrid_Attached.Columns["Column_OutputFile"].ReadOnly;
                 filesGrid_Attached.Columns["Column_OutputFile"].ReadOnly = true;
                 filesGrid_Attached.Rows.Clear();
-                filesGrid_Attached.Columns["Column_OutputFile"].ReadOnly = flag;
+                filesGrid_Attached.Columns["Column_OutputFile"].ReadOnly = readOnly;
 
                 EnableButtons();
             }
@@ -867,10 +867,10 @@ namespace LordeNix.Wizard
         {
             if (MessageBox.Show(string.Format(Resources.ChooseFiles_ConfirmRemoveAll), Resources.MessageBox_Caption_Confirm, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
-                bool flag = filesGrid_Detached.Columns["Column_OutputFile"].ReadOnly;
+                bool readOnly = filesGrid_Detached.Columns["Column_OutputFile"].ReadOnly;
                 filesGrid_Detached.Columns["Column_OutputFile"].ReadOnly = true;
                 filesGrid_Detached.Rows.Clear();
-                filesGrid_Detached.Columns["Column_OutputFile"].ReadOnly = flag;
+                filesGrid_Detached.Columns["Column_OutputFile"].ReadOnly = readOnly;
 
                 EnableButtons();
             }
@@ -978,19 +978,19 @@ namespace LordeNix.Wizard
 
             foreach (DataGridViewRow row1 in filesGrid_Attached.Rows)
             {
-                string str1_1 = filesGrid_Attached.GetRowsInputFile(row1);
+                string inputFile1 = filesGrid_Attached.GetRowsInputFile(row1);
                 FilesGrid.CellText ft1 = filesGrid_Attached.GetRowsOutputFile(row1);
 
                 foreach (DataGridViewRow row2 in filesGrid_Attached.Rows)
                 {
-                    string str2_1 = filesGrid_Attached.GetRowsInputFile(row2);
+                    string inputFile2 = filesGrid_Attached.GetRowsInputFile(row2);
                     FilesGrid.CellText ft2 = filesGrid_Attached.GetRowsOutputFile(row2);
 
                     if (row1 != row2)
                     {
                         if (errorType == 0 || errorType == 1)
                         {
-                            if (str1_1 == str2_1)
+                            if (inputFile1 == inputFile2)
                             {
                                 errorType = 1;
                                 row1.Selected = true;
@@ -1011,7 +1011,7 @@ namespace LordeNix.Wizard
                             // Type 3 selects both rows, because extracting into row1's output
                             // would overwrite row2's signed file. Empty outputs and the "not
                             // saved" placeholder never count as a conflict.
-                            if (!ft1.Error && !string.IsNullOrEmpty(ft1.Text) && ft1.Text != Resources.Verify_Files_Column_AttachedNotSaveButton_Text && ft1.Text == str2_1)
+                            if (!ft1.Error && !string.IsNullOrEmpty(ft1.Text) && ft1.Text != Resources.Verify_Files_Column_AttachedNotSaveButton_Text && ft1.Text == inputFile2)
                             {
                                 errorType = 3;
                                 row1.Selected = true;
