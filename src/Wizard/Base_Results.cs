@@ -84,7 +84,7 @@ namespace LordeNix.Wizard
 
 			foreach (T task in Context.Tasks)
 			{
-				fileData = task as FileData;
+				fileData = task;
 				int rowIndex = dataGridView.Rows.Add();
 				DataGridViewRow row = dataGridView.Rows[rowIndex];
 				// GetTask finds the task through this ID and throws when none matches.
@@ -146,7 +146,7 @@ namespace LordeNix.Wizard
 			Guid gFileEntryID = (Guid)Row.Tag;
 			foreach (T task in Context.Tasks)
 			{
-				FileData fileData = task as FileData;
+				FileData fileData = task;
 				if (fileData.ID == gFileEntryID)
 				{
 					return fileData;

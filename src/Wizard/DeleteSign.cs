@@ -140,18 +140,18 @@ namespace LordeNix.Wizard
 					// one's weight is taken, so AllFilesDone always covers finished tasks only.
 					// The first call adds whatever CurrentFileLength holds at that point.
 					AllFilesDone += CurrentFileLength;
-					CurrentFileLength = Convert.ToInt64(Current.InputFileSize);
+					CurrentFileLength = Current.InputFileSize;
 					this.label_FileName.Text = Current.InputFile;
 				} else
 				{
 					AllFilesDone += CurrentFileLength;
-					CurrentFileLength = Convert.ToInt64(Current.InputFileSize * 2);
+					CurrentFileLength = Current.InputFileSize * 2;
 					this.label_FileName.Text = Current.InputFile;
 				}
 			}
 			else {
 				AllFilesDone += CurrentFileLength;
-				CurrentFileLength = Convert.ToInt64(Task.InputFileSize);
+				CurrentFileLength = Task.InputFileSize;
 				this.label_FileName.Text = Task.InputFile;
 			}
 
