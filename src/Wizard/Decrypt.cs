@@ -580,8 +580,7 @@ namespace LordeNix.Wizard
 				// no folder icon shows.
 				if (String.IsNullOrEmpty(row.Cells["Column_OutputFile"].Value as String))
 				{
-					Rectangle clipRect = e.ClipBounds;
-					e.Paint(clipRect,
+					e.Paint(e.ClipBounds,
 								DataGridViewPaintParts.Background |
 								((e.State & DataGridViewElementStates.Selected) == DataGridViewElementStates.Selected ?
 								  DataGridViewPaintParts.SelectionBackground :
