@@ -195,12 +195,12 @@ namespace LordeNix.Wizard
                         // OK here means only that the message was opened. The per-signature
                         // outcome lives in SignaturesStatus and is judged on the results page.
                         task.Result.State = ProceedState.OK;
-                        task.Result.Message = string.Format( Properties.Resources.Proceed_OK, new object[ 0 ] );
+                        task.Result.Message = string.Format( Properties.Resources.Proceed_OK );
                     }
                     catch ( OperationCanceledException )
                     {
                         task.Result.State = ProceedState.Abort;
-                        task.Result.Message = string.Format( Properties.Resources.Proceed_Pass, new object[ 0 ] );
+                        task.Result.Message = string.Format( Properties.Resources.Proceed_Pass );
                         // Cancellation from the progress notifier also clears Pass.
                         Pass = false;
                     }
