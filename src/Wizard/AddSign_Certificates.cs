@@ -123,7 +123,7 @@ namespace LordeNix.Wizard
 		private void button_AddFromStore_Click(object sender, System.EventArgs e)
 		{
 			CertificateStore certStore = new CertificateStore(CertificateStore.StoreType.My, true, true,
-				(List<X509IssuerSerial>)null, this.certificatesGrid.Certificates);
+				null, this.certificatesGrid.Certificates);
 			if(DialogResult.OK == certStore.ShowDialog())
 			{
 				// Clearing first leaves only the rows added by this dialog selected.

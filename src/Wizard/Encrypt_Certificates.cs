@@ -128,7 +128,7 @@ namespace LordeNix.Wizard
                                                                                   new
                                                                                       SPS.UI.WinForms.CertificateStore.CertificateStore
                                                                                       ( CertificateStore.StoreType.ALL_USER, true,
-                                                                                        true, ( List<X509IssuerSerial> ) null,
+                                                                                        true, null,
                                                                                         certificatesGrid.Certificates );
 
             if ( certificateStore.ShowDialog() == DialogResult.OK )
