@@ -475,30 +475,30 @@ namespace LordeNix
                 foreach (CMS.Signature SignatureToFind in Signatures1)
                 {
                     bool Found = false; // Подпись с такими же параметрами не найдена
-                    foreach (CMS.Signature SingatureItem in SignatureList)
+                    foreach (CMS.Signature SignatureItem in SignatureList)
                     {
                         // Only the upper bits of Kind are compared here; the low byte is ignored.
-                        if ((SignatureToFind.Kind & 0xffffff00) == (SingatureItem.Kind & 0xffffff00))
+                        if ((SignatureToFind.Kind & 0xffffff00) == (SignatureItem.Kind & 0xffffff00))
                         {
-                            if (SignatureToFind.CMSG_SIGNER_INFO == null || CMS.CompareBytes(SignatureToFind.CMSG_SIGNER_INFO, SingatureItem.CMSG_SIGNER_INFO, true))
+                            if (SignatureToFind.CMSG_SIGNER_INFO == null || CMS.CompareBytes(SignatureToFind.CMSG_SIGNER_INFO, SignatureItem.CMSG_SIGNER_INFO, true))
                             {
                                 // An empty issuer or serial on the sought signature acts as a
                                 // wildcard, as do a null SignerInfo and an empty hash OID above
                                 // and below.
-                                if (string.IsNullOrEmpty(SignatureToFind.IssuerSerial.IssuerName) || string.IsNullOrEmpty(SignatureToFind.IssuerSerial.SerialNumber) || CompareIssuerSerials(SignatureToFind.IssuerSerial, SingatureItem.IssuerSerial))
+                                if (string.IsNullOrEmpty(SignatureToFind.IssuerSerial.IssuerName) || string.IsNullOrEmpty(SignatureToFind.IssuerSerial.SerialNumber) || CompareIssuerSerials(SignatureToFind.IssuerSerial, SignatureItem.IssuerSerial))
                                 {
-                                    if (string.IsNullOrEmpty(SignatureToFind.HashAlgorithmOID) || (SignatureToFind.HashAlgorithmOID == SingatureItem.HashAlgorithmOID && SignatureToFind.HashAlgorithmAlgID == SingatureItem.HashAlgorithmAlgID))
+                                    if (string.IsNullOrEmpty(SignatureToFind.HashAlgorithmOID) || (SignatureToFind.HashAlgorithmOID == SignatureItem.HashAlgorithmOID && SignatureToFind.HashAlgorithmAlgID == SignatureItem.HashAlgorithmAlgID))
                                     {
 
                                         CMS.TimeStamp TimeStampToFind = SignatureToFind as CMS.TimeStamp;
-                                        CMS.TimeStamp TimeStampItem = SingatureItem as CMS.TimeStamp;
+                                        CMS.TimeStamp TimeStampItem = SignatureItem as CMS.TimeStamp;
 
                                         if (TimeStampToFind == null && TimeStampItem == null)
                                         {
                                             // Bit 0x100 marks a timestamp. A non-TimeStamp object
                                             // that carries that bit is inconsistent, so it throws
                                             // rather than being treated as a mismatch.
-                                            if (((SignatureToFind.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp) || (SingatureItem.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
+                                            if (((SignatureToFind.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp) || (SignatureItem.Kind & CMS.TypeSignatureKind.TimeStamp) == CMS.TypeSignatureKind.TimeStamp)
                                                 throw new Exception("CompareMessageSignatures(): wrong Signature.Kind");
                                         }
                                         else
@@ -539,13 +539,13 @@ namespace LordeNix
 
                                         // A pair matches only if their nested signatures match
                                         // recursively as well.
-                                        Found = CompareMessageSignatures(SignatureToFind.InnerSignatures, SingatureItem.InnerSignatures);
+                                        Found = CompareMessageSignatures(SignatureToFind.InnerSignatures, SignatureItem.InnerSignatures);
                                         if (Found)
                                         {
                                             // Removing the matched item stops one entry in
                                             // Signatures2 from satisfying two entries in
                                             // Signatures1, so duplicates must pair up one to one.
-                                            SignatureList.Remove(SingatureItem);
+                                            SignatureList.Remove(SignatureItem);
                                             break;
                                         }
                                     }
