@@ -155,9 +155,9 @@ namespace LordeNix.Wizard
                 input,
                 task.Detached ? detachTmpStream : null,
                 null,
-                /* OUT    IntPtr  */out task.HCRYPTMSG,
+                /* OUT    HCRYPTMSG */out task.HCRYPTMSG,
                 /* OUT    List<X509IssuerSerial>            */ out task.IssuerSerials,
-                /* OUT    OrderedDictionary                 */ out task.Certificates,
+                /* OUT    X509Certificate2Collection        */ out task.Certificates,
                 /* OUT    List<SPS.Crypto.CMS.Signature>    */ out task.Signatures,
                 /* OUT    SortedDictionary<SignatureStatus> */ out signaturesStatus,
                 /* IN     Delegate                          */ new ProgressNotifier(InvokeUpdateFileProgress)
